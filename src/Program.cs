@@ -3,7 +3,6 @@ namespace testInterface
     using Microsoft.VisualBasic.ApplicationServices;
     using System;
     using System.Windows;
-    using Xceed.Wpf.Toolkit.Core.Input;
 
     public class Progress
     {

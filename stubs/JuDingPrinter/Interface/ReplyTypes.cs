@@ -1,0 +1,46 @@
+// Stand-in for the reply types of JuDingPrinter.Interface that the boards' calls return.
+namespace JuDingPrinter.Interface
+{
+    /// <summary>The outcome of a switch or a yes/no query.</summary>
+    public class BoolInfo
+    {
+        public bool TheBool { get; set; }
+
+        /// <summary>The board's raw reply, as text.</summary>
+        public string LogString { get; set; }
+    }
+
+    public class InkBoxInfo
+    {
+        public int BoxNumber { get; set; }
+
+        public bool HasInk { get; set; }
+
+        public override bool Equals(object obj)
+        {
+            InkBoxInfo other = obj as InkBoxInfo;
+            return other != null && other.BoxNumber == BoxNumber && other.HasInk == HasInk;
+        }
+
+        public override int GetHashCode()
+        {
+            return BoxNumber * 2 + (HasInk ? 1 : 0);
+        }
+    }
+
+    public class PaperBoxInfo
+    {
+        public int BoxNumber { get; set; }
+
+        public bool HasPaper { get; set; }
+    }
+}
+
+namespace JuDingPrinter
+{
+    /// <summary>The outcome of a light command: IsLight is true when the board took the command (on or off).</summary>
+    public class LightInfo
+    {
+        public bool IsLight { get; set; }
+    }
+}
