@@ -16,8 +16,19 @@ namespace DaldaRelPrinter.Interface
 
     public class LightInfo : JuDingPrinter.LightInfo
     {
+        /// <summary>The fixture panel reads the first nine numbers as positions in its table of expected sensor patterns.</summary>
         public enum EnumLightType
         {
+            Light451PrintPort = 1,
+            LightIDCardPrn = 2,
+            LightSBEnterCard = 3,
+            LightJZEnterCard = 4,
+            LightYLEnterCard = 5,
+            LightIDReader = 6,
+            LightReceiptExport = 7,
+            LightThCameraEntry = 8,
+            Light451GetPaperPort = 9,
+            LightLGP = 10,
             The451PrintPortLight,
             The451GetPaperExportLight,
             LicenceCardPrinterLight,
@@ -27,16 +38,6 @@ namespace DaldaRelPrinter.Interface
             PatientIDCardLight,
             ReceiptExportLight,
             MoneyEntryCameraLight,
-            Light451PrintPort,
-            Light451GetPaperPort,
-            LightIDCardPrn,
-            LightIDReader,
-            LightJZEnterCard,
-            LightSBEnterCard,
-            LightYLEnterCard,
-            LightReceiptExport,
-            LightThCameraEntry,
-            LightLGP,
             入口002,
             入口003,
             入口004,

@@ -12,25 +12,28 @@ namespace JuDingPrinter.Interface
 
     public class InkBoxInfo
     {
-        public int BoxNumber { get; set; }
+        public string BoxNumber { get; set; }
 
         public bool HasInk { get; set; }
 
         public override bool Equals(object obj)
         {
             InkBoxInfo other = obj as InkBoxInfo;
-            return other != null && other.BoxNumber == BoxNumber && other.HasInk == HasInk;
+            return other != null && string.Equals(other.BoxNumber, BoxNumber) && other.HasInk == HasInk;
         }
 
         public override int GetHashCode()
         {
-            return BoxNumber * 2 + (HasInk ? 1 : 0);
+            return (BoxNumber ?? string.Empty).GetHashCode() * 2 + (HasInk ? 1 : 0);
         }
     }
 
     public class PaperBoxInfo
     {
-        public int BoxNumber { get; set; }
+        /// <summary>Where the box sits, for boards with paper at several places.</summary>
+        public string Pos { get; set; }
+
+        public string BoxNumber { get; set; }
 
         public bool HasPaper { get; set; }
     }

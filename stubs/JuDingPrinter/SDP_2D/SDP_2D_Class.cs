@@ -77,7 +77,7 @@ namespace JuDingPrinter.SDP_2D
             lock (stateLock)
             {
                 CheckOpen();
-                return inkLevel.Select((level, i) => new InkBoxInfo { BoxNumber = i + 1, HasInk = level > 0 }).ToList();
+                return inkLevel.Select((level, i) => new InkBoxInfo { BoxNumber = (i + 1).ToString(), HasInk = level > 0 }).ToList();
             }
         }
 
@@ -86,7 +86,7 @@ namespace JuDingPrinter.SDP_2D
             lock (stateLock)
             {
                 CheckOpen();
-                return hasPaper.Select((paper, i) => new PaperBoxInfo { BoxNumber = i + 1, HasPaper = paper }).ToList();
+                return hasPaper.Select((paper, i) => new PaperBoxInfo { BoxNumber = (i + 1).ToString(), HasPaper = paper }).ToList();
             }
         }
 
