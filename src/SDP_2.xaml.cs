@@ -427,7 +427,7 @@ namespace testInterface
                         SDP_2_EnumErrCode.EmErrorCode theErrorCode = (SDP_2_EnumErrCode.EmErrorCode)
                         Enum.Parse(typeof(SDP_2_EnumErrCode.EmErrorCode), errCodes[i]);
                         errCode = EnumDescription.GetFieldText(theErrorCode);
-                        msg += des[i] + "：" + errCodes[i] + "\r\n";
+                        msg += des[i] + "：" + errCode + "\r\n";
                     }
                 }
                 Common.UpdateMsgTxt(this.UsrCtlShowMsg.lbMsg, msg);
