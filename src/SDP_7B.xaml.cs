@@ -590,7 +590,7 @@ namespace testInterface
         {
             string mess = string.Empty;
 
-            string[] allProps = ReflectCommon.GetClassProperties<TestResult>(testRslt);
+            var allProps = ReflectCommon.GetClassProperties<TestResult>(testRslt);
             foreach (string s in allProps)
             {
                 mess += s + "\r\n";
