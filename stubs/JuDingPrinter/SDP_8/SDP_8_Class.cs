@@ -1,0 +1,88 @@
+// Stand-in for JuDingPrinter.SDP_8.SDP_8_Class: the newer driver of the SDP_8 board (ink port and paper
+// port), as the SDP_8_new panel calls it.
+using System.Collections.Generic;
+using JuDingPrinter.Interface;
+
+namespace JuDingPrinter.SDP_8
+{
+    public class SDP_8_Class : SDP8Board
+    {
+        /// <summary>Searches both ports.</summary>
+        public SDP_8_Class()
+            : base(string.Empty, string.Empty)
+        {
+        }
+
+        /// <summary>Opens the ink and paper ports by name ("" searches for that port).</summary>
+        public SDP_8_Class(string inkCom, string paperCom)
+            : base(inkCom, paperCom)
+        {
+        }
+
+        /// <summary>Closes both ports.</summary>
+        public void CloseCOM()
+        {
+            CloseBoth();
+        }
+
+        public List<InkBoxInfo> GetInkInfo()
+        {
+            SortedDictionary<int, bool> boxes;
+            string msg;
+            ReadInk(out boxes, out msg);
+            List<InkBoxInfo> list = new List<InkBoxInfo>();
+            foreach (KeyValuePair<int, bool> box in boxes)
+            {
+                list.Add(new InkBoxInfo { BoxNumber = box.Key.ToString(), HasInk = box.Value });
+            }
+            return list;
+        }
+
+        public List<PaperBoxInfo> GetPaperInfo()
+        {
+            string msg;
+            List<PaperBoxInfo> list = new List<PaperBoxInfo>();
+            foreach (KeyValuePair<int, bool> tray in ReadPaper(out msg))
+            {
+                list.Add(new PaperBoxInfo { BoxNumber = tray.Key.ToString(), HasPaper = tray.Value });
+            }
+            return list;
+        }
+
+        /// <summary>TheBool true when the waste-ink tank is full.</summary>
+        public BoolInfo IsWasteInkFull()
+        {
+            string msg;
+            bool full = ReadWasteInkFull(out msg);
+            return new BoolInfo { TheBool = full, LogString = msg };
+        }
+
+        public BoolInfo ResetInk()
+        {
+            string msg;
+            bool ok = ResetInkSystem(out msg);
+            return new BoolInfo { TheBool = ok, LogString = msg };
+        }
+
+        public BoolInfo ResetPaper()
+        {
+            string msg;
+            bool ok = ResetPaperSystem(out msg);
+            return new BoolInfo { TheBool = ok, LogString = msg };
+        }
+
+        /// <summary>Turns LED "1"-"6" on; IsLight is true when the board took the command.</summary>
+        public LightInfo TurnOnLight(string lightNumber)
+        {
+            string msg;
+            return new LightInfo { IsLight = SwitchLed(lightNumber, true, out msg) };
+        }
+
+        /// <summary>Turns LED "1"-"6" off; IsLight is true when the board took the command.</summary>
+        public LightInfo TurnOffLight(string lightNumber)
+        {
+            string msg;
+            return new LightInfo { IsLight = SwitchLed(lightNumber, false, out msg) };
+        }
+    }
+}
