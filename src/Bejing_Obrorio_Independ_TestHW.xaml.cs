@@ -755,9 +755,9 @@ namespace testInterface
         private LightInfo.EnumLightType GetEnumValueByBtn(System.Windows.Controls.Button btn)
         {
             LightInfo.EnumLightType result = LightInfo.EnumLightType.Light451PrintPort;
-            string btnTxt = Common.Common.GetBtnText(btn);
-            // Substring(1) drops the leading "开" or "关", so the same case matches both states. Any
-            // text not listed here falls through to Light451PrintPort.
+            string btnTxt = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btn), "√");
+            // The selection mark is removed first and Substring(1) drops the leading "开" or "关", so the
+            // same case matches a selected button in both states. Other text gives Light451PrintPort.
             switch (btnTxt.Substring(1))
             {
                 case ("451打印口灯"):
