@@ -34,32 +34,12 @@ namespace DaldaRelPrinter.FXP_2
             return ReadWasteInkFull();
         }
 
-        public BoolInfo IsSomeoneStandFront()
-        {
-            return ReadSomeoneInFront();
-        }
-
-        public LightInfo TurnOnLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, true);
-        }
-
-        public LightInfo TurnOffLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, false);
-        }
-
-        public List<PaperBoxInfo> GetPaperInfo()
-        {
-            return ReadPaperBoxes();
-        }
-
         public List<InkBoxInfo> GetInkInfo()
         {
             lock (stateLock)
             {
                 CheckOpen();
-                return ink.Select((left, i) => new InkBoxInfo { BoxNumber = (i + 1).ToString(), HasInk = left > 0 }).ToList();
+                return InkBoxes<InkBoxInfo>(ink.Select(left => left > 0));
             }
         }
 

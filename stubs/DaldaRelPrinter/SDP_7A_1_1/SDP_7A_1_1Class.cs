@@ -2,7 +2,6 @@
 // ("7"/"8" at the two 7280 printer slots), two on a 1.0 board ("1"/"2" at those slots), the light-guide strip,
 // the vibration alarm, the two 7280 paper boxes, the waste-ink tank and the sensor for a person in front,
 // simulated in memory (see JuDingPrinter.Simulation.SimulatedKioskBoard).
-using System.Collections.Generic;
 using DaldaRelPrinter.Interface;
 using JuDingPrinter.Simulation;
 
@@ -48,16 +47,6 @@ namespace DaldaRelPrinter.SDP_7A_1_1
             return found;
         }
 
-        public LightInfo TurnOnLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, true);
-        }
-
-        public LightInfo TurnOffLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, false);
-        }
-
         /// <summary>Light-guide strip (1.1 boards): "" toggles it; any other mode is not known.</summary>
         public BoolInfo SwitchLight(string mode)
         {
@@ -95,16 +84,6 @@ namespace DaldaRelPrinter.SDP_7A_1_1
         public BoolInfo IsWasteInkFull()
         {
             return ReadWasteInkFull();
-        }
-
-        public List<PaperBoxInfo> GetPaperInfo()
-        {
-            return ReadPaperBoxes();
-        }
-
-        public BoolInfo IsSomeoneStandFront()
-        {
-            return ReadSomeoneInFront();
         }
 
         /// <summary>System reset: lights, strip and alarm off, paper boxes reloaded, waste-ink tank emptied.</summary>

@@ -63,7 +63,7 @@ namespace JuDingPrinter.Bejing_Obrorio
             lock (stateLock)
             {
                 CheckOpen();
-                return ReadInkSensors().Select((has, i) => new TInk { BoxNumber = (i + 1).ToString(), HasInk = has }).ToList();
+                return InkBoxes<TInk>(ReadInkSensors());
             }
         }
 
@@ -72,7 +72,7 @@ namespace JuDingPrinter.Bejing_Obrorio
             lock (stateLock)
             {
                 CheckOpen();
-                return ReadPaperSensors().Select((has, i) => new TPaper { BoxNumber = (i + 1).ToString(), HasPaper = has }).ToList();
+                return PaperBoxes<TPaper>(ReadPaperSensors());
             }
         }
 

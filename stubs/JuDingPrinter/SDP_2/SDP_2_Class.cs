@@ -3,6 +3,7 @@
 // serial port. Simulated in memory; no real port is touched.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using JuDingPrinter.Interface;
 using JuDingPrinter.Simulation;
 
@@ -154,12 +155,7 @@ namespace JuDingPrinter.SDP_2
             lock (stateLock)
             {
                 BeginMcb();
-                List<PaperBoxInfo> boxes = new List<PaperBoxInfo>();
-                for (int i = 0; i < paperSheets.Length; i++)
-                {
-                    boxes.Add(new PaperBoxInfo { BoxNumber = (i + 1).ToString(), HasPaper = paperSheets[i] > 0 });
-                }
-                return boxes;
+                return PaperBoxes<PaperBoxInfo>(paperSheets.Select(left => left > 0));
             }
         }
 
@@ -373,12 +369,7 @@ namespace JuDingPrinter.SDP_2
                 {
                     throw new ArgumentException("未知的打印机类型：" + printerType);
                 }
-                List<InkBoxInfo> boxes = new List<InkBoxInfo>();
-                for (int i = 0; i < levels.Length; i++)
-                {
-                    boxes.Add(new InkBoxInfo { BoxNumber = (i + 1).ToString(), HasInk = levels[i] > 0 });
-                }
-                return boxes;
+                return InkBoxes<InkBoxInfo>(levels.Select(left => left > 0));
             }
         }
 

@@ -77,7 +77,7 @@ namespace JuDingPrinter.SDP_2D
             lock (stateLock)
             {
                 CheckOpen();
-                return inkLevel.Select((level, i) => new InkBoxInfo { BoxNumber = (i + 1).ToString(), HasInk = level > 0 }).ToList();
+                return InkBoxes<InkBoxInfo>(inkLevel.Select(level => level > 0));
             }
         }
 
@@ -86,7 +86,7 @@ namespace JuDingPrinter.SDP_2D
             lock (stateLock)
             {
                 CheckOpen();
-                return hasPaper.Select((paper, i) => new PaperBoxInfo { BoxNumber = (i + 1).ToString(), HasPaper = paper }).ToList();
+                return PaperBoxes<PaperBoxInfo>(hasPaper);
             }
         }
 

@@ -64,12 +64,7 @@ namespace JuDingPrinter.SDP_3
             lock (stateLock)
             {
                 CheckOpen();
-                List<PaperBoxInfo> boxes = new List<PaperBoxInfo>();
-                for (int i = 0; i < paperBoxes.Length; i++)
-                {
-                    boxes.Add(new PaperBoxInfo { BoxNumber = (i + 1).ToString(), HasPaper = paperBoxes[i] });
-                }
-                return boxes;
+                return PaperBoxes<PaperBoxInfo>(paperBoxes);
             }
         }
 
@@ -79,12 +74,7 @@ namespace JuDingPrinter.SDP_3
             lock (stateLock)
             {
                 CheckOpen();
-                List<InkBoxInfo> boxes = new List<InkBoxInfo>();
-                for (int i = 0; i < inkBoxes.Length; i++)
-                {
-                    boxes.Add(new InkBoxInfo { BoxNumber = (i + 1).ToString(), HasInk = inkBoxes[i] });
-                }
-                return boxes;
+                return InkBoxes<InkBoxInfo>(inkBoxes);
             }
         }
 

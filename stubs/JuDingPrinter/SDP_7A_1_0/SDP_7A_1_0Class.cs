@@ -1,6 +1,5 @@
 // Stand-in for the SDP_7A_1_0 board: the lights of the two 7280 printer slots ("1", "2"), the two paper boxes
 // that feed them and the sensor for a person in front, simulated in memory (see SimulatedKioskBoard).
-using System.Collections.Generic;
 using JuDingPrinter.Interface;
 using JuDingPrinter.Simulation;
 
@@ -37,26 +36,6 @@ namespace JuDingPrinter.SDP_7A_1_0
             {
                 starting = false;
             }
-        }
-
-        public LightInfo TurnOnLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, true);
-        }
-
-        public LightInfo TurnOffLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, false);
-        }
-
-        public List<PaperBoxInfo> GetPaperInfo()
-        {
-            return ReadPaperBoxes();
-        }
-
-        public BoolInfo IsSomeoneStandFront()
-        {
-            return ReadSomeoneInFront();
         }
 
         /// <summary>System reset: lights off, paper boxes reloaded.</summary>

@@ -1,7 +1,6 @@
 // Stand-in for the SDP_7B board: five lights ("1" card exit, "2" receipt exit, "3" ID-card entry,
 // "4" light-guide panel, "5" PIN pad), the 7280 paper box printing to the receipt exit and the sensor for a
 // person in front, simulated in memory (see SimulatedKioskBoard).
-using System.Collections.Generic;
 using JuDingPrinter.Interface;
 using JuDingPrinter.Simulation;
 
@@ -16,26 +15,6 @@ namespace JuDingPrinter.SDP_7B
         public SDP_7B_Class(string com)
             : base(com)
         {
-        }
-
-        public LightInfo TurnOnLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, true);
-        }
-
-        public LightInfo TurnOffLight(string lightNo)
-        {
-            return SwitchNumberedLight(lightNo, false);
-        }
-
-        public List<PaperBoxInfo> GetPaperInfo()
-        {
-            return ReadPaperBoxes();
-        }
-
-        public BoolInfo IsSomeoneStandFront()
-        {
-            return ReadSomeoneInFront();
         }
 
         /// <summary>System reset: lights off, paper box reloaded.</summary>

@@ -1,6 +1,9 @@
 // Stand-in support: the serial connection of a simulated board. The board classes of JuDingPrinter and
 // DaldaRelPrinter derive from it; no real port is touched.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using JuDingPrinter.Interface;
 
 namespace JuDingPrinter.Simulation
 {
@@ -49,6 +52,18 @@ namespace JuDingPrinter.Simulation
                 IsFindCOM = false;
                 Msg = "串口已关闭";
             }
+        }
+
+        /// <summary>One ink box per entry, numbered from 1.</summary>
+        protected static List<TInk> InkBoxes<TInk>(IEnumerable<bool> hasInk) where TInk : InkBoxInfo, new()
+        {
+            return hasInk.Select((has, i) => new TInk { BoxNumber = (i + 1).ToString(), HasInk = has }).ToList();
+        }
+
+        /// <summary>One paper box per entry, numbered from 1.</summary>
+        protected static List<TPaper> PaperBoxes<TPaper>(IEnumerable<bool> hasPaper) where TPaper : PaperBoxInfo, new()
+        {
+            return hasPaper.Select((has, i) => new TPaper { BoxNumber = (i + 1).ToString(), HasPaper = has }).ToList();
         }
 
         /// <summary>Throws as a driver does when a command goes to a port that is not open.</summary>

@@ -1,7 +1,7 @@
 // Stand-in support shared by the simulated SDP_7A_1_0, SDP_7B, SDP_7A_1_1 and FXP_2 boards (both vendors):
 // numbered lights, the paper boxes whose sheets come out at some of the lit slots, the sensor for a person in
-// front and the waste-ink tank, kept in memory. Each board class exposes only the members its panel calls,
-// with its vendor's reply types.
+// front and the waste-ink tank, kept in memory. Every board's panel calls the lights, the paper boxes and
+// the sensor in front; each board class adds the other members its panel calls, with its vendor's reply types.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -71,8 +71,19 @@ namespace JuDingPrinter.Simulation
             return new TBool { TheBool = value, LogString = reply };
         }
 
-        /// <summary>Switches a numbered light; IsLight tells whether the board took the command (false for an unknown number).</summary>
-        protected TLight SwitchNumberedLight(string lightNo, bool on)
+        /// <summary>IsLight tells whether the board took the command (false for an unknown number).</summary>
+        public TLight TurnOnLight(string lightNo)
+        {
+            return SwitchNumberedLight(lightNo, true);
+        }
+
+        /// <summary>IsLight tells whether the board took the command (false for an unknown number).</summary>
+        public TLight TurnOffLight(string lightNo)
+        {
+            return SwitchNumberedLight(lightNo, false);
+        }
+
+        TLight SwitchNumberedLight(string lightNo, bool on)
         {
             lock (stateLock)
             {
@@ -104,16 +115,16 @@ namespace JuDingPrinter.Simulation
             }
         }
 
-        protected List<TPaper> ReadPaperBoxes()
+        public List<TPaper> GetPaperInfo()
         {
             lock (stateLock)
             {
                 CheckOpen();
-                return sheets.Select((left, i) => new TPaper { BoxNumber = (i + 1).ToString(), HasPaper = left > 0 }).ToList();
+                return PaperBoxes<TPaper>(sheets.Select(left => left > 0));
             }
         }
 
-        protected TBool ReadSomeoneInFront()
+        public TBool IsSomeoneStandFront()
         {
             lock (stateLock)
             {
