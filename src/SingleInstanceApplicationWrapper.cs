@@ -24,13 +24,17 @@ namespace testInterface
             return false;
         }
 
+        /// <summary>Raised in the first copy when another copy starts; the window is brought forward on its own thread.</summary>
         protected override void OnStartupNextInstance(StartupNextInstanceEventArgs e)
         {
-            if (window.WindowState == System.Windows.WindowState.Minimized)
+            window.Dispatcher.Invoke(new System.Action(() =>
             {
-                window.WindowState = System.Windows.WindowState.Normal;
-            }
-            window.Activate();
+                if (window.WindowState == System.Windows.WindowState.Minimized)
+                {
+                    window.WindowState = System.Windows.WindowState.Normal;
+                }
+                window.Activate();
+            }));
         }
     }
 }
