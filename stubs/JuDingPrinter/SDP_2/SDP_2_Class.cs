@@ -29,8 +29,8 @@ namespace JuDingPrinter.SDP_2
         private const int WasteInkPerReset = 5;
         private const int FilmCoversBothSensors = 5;
 
-        private readonly Port inkPort;
-        private readonly Port rfidPort;
+        private readonly SimulatedPort inkPort;
+        private readonly SimulatedPort rfidPort;
 
         // Control board
         private bool printLightOn;
@@ -65,16 +65,16 @@ namespace JuDingPrinter.SDP_2
         /// <summary>Searches all three ports.</summary>
         public SDP_2_Class()
         {
-            inkPort = new Port(string.Empty);
-            rfidPort = new Port(string.Empty);
+            inkPort = new SimulatedPort(string.Empty);
+            rfidPort = new SimulatedPort(string.Empty);
             ComposeMsg();
         }
 
         /// <summary>Opens the control board on mcbCom and the ink board on inkCom ("" = search); searches the RFID reader.</summary>
         public SDP_2_Class(string mcbCom, string inkCom) : base(mcbCom)
         {
-            inkPort = new Port(inkCom);
-            rfidPort = new Port(string.Empty);
+            inkPort = new SimulatedPort(inkCom);
+            rfidPort = new SimulatedPort(string.Empty);
             ComposeMsg();
         }
 
@@ -544,19 +544,6 @@ namespace JuDingPrinter.SDP_2
         private static BoolInfo Reply(bool ok, string log)
         {
             return new BoolInfo { TheBool = ok, LogString = log };
-        }
-
-        /// <summary>The serial port of the ink board or of the RFID reader.</summary>
-        private class Port : SimulatedBoard
-        {
-            public Port(string com) : base(com)
-            {
-            }
-
-            public void EnsureOpen()
-            {
-                CheckOpen();
-            }
         }
     }
 }

@@ -35,30 +35,15 @@ namespace JuDingPrinter.SDP_8
 
         private readonly bool[] leds = new bool[LedCount];
 
-        /// <summary>One serial port of the board.</summary>
-        protected sealed class Port : SimulatedBoard
-        {
-            public Port(string com)
-                : base(com)
-            {
-            }
+        protected readonly SimulatedPort inkPort;
 
-            /// <summary>Throws as the driver does when a command goes to this port while it is closed.</summary>
-            public void EnsureOpen()
-            {
-                CheckOpen();
-            }
-        }
-
-        protected readonly Port inkPort;
-
-        protected readonly Port paperPort;
+        protected readonly SimulatedPort paperPort;
 
         /// <summary>Opens the given ports; an empty name searches for that port.</summary>
         protected SDP8Board(string inkCom, string paperCom)
         {
-            inkPort = new Port(inkCom);
-            paperPort = new Port(paperCom);
+            inkPort = new SimulatedPort(inkCom);
+            paperPort = new SimulatedPort(paperCom);
         }
 
         public bool IsFindInkCOM

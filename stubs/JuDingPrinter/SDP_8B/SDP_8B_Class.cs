@@ -1,7 +1,6 @@
 // Stand-in for the SDP_8B board, 1.0 and 2.0: the 1.0 board answers on an ink port and a paper port
 // (14 ink boxes), the 2.0 board on one port that the panel shows as the ink port (ink boxes 1-4).
 // Simulated in memory (SDP_8B_Machine); no real port is touched.
-using System;
 using System.Collections.Generic;
 using JuDingPrinter.Interface;
 using JuDingPrinter.Simulation;
@@ -10,13 +9,13 @@ namespace JuDingPrinter.SDP_8B
 {
     public class SDP_8B_Class : SimulatedBoard
     {
-        /// <summary>The port on which the 1.0 board's paper side is found; its ink side is on SimulatedBoard.PortName.</summary>
-        public static string PaperPortName = "COM2";
-
         /// <summary>The board that a new object finds: false = the 1.0 board, true = the 2.0 board.</summary>
         public static bool SimulateVersion2_0 = false;
 
         readonly SDP_8B_Machine machine;
+
+        /// <summary>The 1.0 board's paper port; null on the 2.0 board, whose one port is the ink port.</summary>
+        readonly SimulatedPort paperPort;
 
         /// <summary>Searches both ports.</summary>
         public SDP_8B_Class()
@@ -30,7 +29,8 @@ namespace JuDingPrinter.SDP_8B
         {
             IsVerson_2_0 = SimulateVersion2_0;
             machine = new SDP_8B_Machine(IsVerson_2_0 ? 4 : 14, "1", "2", "3", "4");
-            FindPaperCOM(paperCom);
+            paperPort = IsVerson_2_0 ? null : new SimulatedPort(paperCom);
+            JoinMsg();
         }
 
         public bool IsVerson_2_0 { get; private set; }
@@ -45,16 +45,26 @@ namespace JuDingPrinter.SDP_8B
             get { return UsingCOM ?? string.Empty; }
         }
 
-        public bool IsFindPaperCOM { get; private set; }
+        public bool IsFindPaperCOM
+        {
+            get { return paperPort != null && paperPort.IsFindCOM; }
+        }
 
-        public string UsingPaperCOM { get; private set; }
+        public string UsingPaperCOM
+        {
+            get { return paperPort == null ? string.Empty : paperPort.UsingCOM ?? string.Empty; }
+        }
 
         public void FindCOM(string inkCom, string paperCom)
         {
             lock (stateLock)
             {
                 FindCOM(inkCom);
-                FindPaperCOM(paperCom);
+                if (paperPort != null)
+                {
+                    paperPort.FindCOM(paperCom);
+                }
+                JoinMsg();
             }
         }
 
@@ -64,39 +74,31 @@ namespace JuDingPrinter.SDP_8B
             lock (stateLock)
             {
                 base.CloseCOM();
-                IsFindPaperCOM = false;
+                if (paperPort != null)
+                {
+                    paperPort.CloseCOM();
+                }
             }
         }
 
-        /// <summary>The 2.0 board has no paper port: its one port is the ink port.</summary>
-        void FindPaperCOM(string paperCom)
+        void JoinMsg()
         {
-            lock (stateLock)
+            if (paperPort != null)
             {
-                if (IsVerson_2_0)
-                {
-                    IsFindPaperCOM = false;
-                    UsingPaperCOM = string.Empty;
-                    return;
-                }
-                string target = string.IsNullOrEmpty(paperCom) ? PaperPortName : paperCom;
-                IsFindPaperCOM = string.Equals(target, PaperPortName, StringComparison.OrdinalIgnoreCase);
-                UsingPaperCOM = IsFindPaperCOM ? PaperPortName : string.Empty;
-                Msg = (IsFindCOM ? "墨水串口：" + UsingCOM : "未找到墨水串口") + "，"
-                    + (IsFindPaperCOM ? "纸张串口：" + PaperPortName : "未找到纸张串口");
+                Msg = "墨水串口：" + Msg + "，纸张串口：" + paperPort.Msg;
             }
         }
 
         /// <summary>Paper, presence and light commands go to the paper port (the one port on the 2.0 board).</summary>
         void CheckPaperOpen()
         {
-            if (IsVerson_2_0)
+            if (paperPort == null)
             {
                 CheckOpen();
             }
-            else if (!IsFindPaperCOM)
+            else
             {
-                throw new InvalidOperationException("纸张串口未打开");
+                paperPort.EnsureOpen();
             }
         }
 
