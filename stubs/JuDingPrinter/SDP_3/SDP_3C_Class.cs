@@ -2,18 +2,13 @@
 // two paper trays, the ink cartridges and a binder (stapler) with a manual mode, simulated in memory.
 using System.Collections.Generic;
 using JuDingPrinter.Interface;
-using JuDingPrinter.Simulation;
 
 namespace JuDingPrinter.SDP_3
 {
-    public class SDP_3C_Class : SimulatedBoard
+    public class SDP_3C_Class : SDP_3Board
     {
         /// <summary>Light numbers the board knows: "1" paper exit, "2" guide light, "3" ID-card light.</summary>
         private static readonly string[] LightNumbers = { "1", "2", "3" };
-
-        private const int InkBoxCount = 4;
-
-        private const int PaperBoxCount = 2;
 
         /// <summary>Staples in a full binder cartridge; each bind uses one, a system reset refills it.</summary>
         private const int StapleCapacity = 20;
@@ -21,12 +16,6 @@ namespace JuDingPrinter.SDP_3
         private const string BinderIdle = "待机";
 
         private const string BinderNoStaples = "缺钉";
-
-        private readonly Dictionary<string, bool> lights = new Dictionary<string, bool>();
-
-        private readonly bool[] inkBoxes = new bool[InkBoxCount];
-
-        private readonly bool[] paperBoxes = new bool[PaperBoxCount];
 
         private bool blowerOn;
 
@@ -39,13 +28,14 @@ namespace JuDingPrinter.SDP_3
 
         /// <summary>Searches the ports for the board.</summary>
         public SDP_3C_Class()
+            : base(LightNumbers)
         {
             Restart();
         }
 
         /// <summary>Opens the given port (the one used last time) only.</summary>
         public SDP_3C_Class(string com)
-            : base(com)
+            : base(com, LightNumbers)
         {
             Restart();
         }
@@ -70,38 +60,6 @@ namespace JuDingPrinter.SDP_3
                 CheckOpen();
                 binderInitialised = true;
                 return new BoolInfo { TheBool = true, LogString = "装订装置初始化完成，状态：" + BinderSystemState() };
-            }
-        }
-
-        /// <summary>Switches a light on; IsLight is true when the board knows the light and took the command.</summary>
-        public LightInfo TurnOnLight(string lightNumber)
-        {
-            return SwitchLight(lightNumber, true);
-        }
-
-        /// <summary>Switches a light off; IsLight is true when the board knows the light and took the command.</summary>
-        public LightInfo TurnOffLight(string lightNumber)
-        {
-            return SwitchLight(lightNumber, false);
-        }
-
-        /// <summary>One entry per cartridge, cartridge 1 first.</summary>
-        public List<InkBoxInfo> GetInkInfo()
-        {
-            lock (stateLock)
-            {
-                CheckOpen();
-                return InkBoxes<InkBoxInfo>(inkBoxes);
-            }
-        }
-
-        /// <summary>One entry per paper tray, tray 1 first.</summary>
-        public List<PaperBoxInfo> GetPaperInfo()
-        {
-            lock (stateLock)
-            {
-                CheckOpen();
-                return PaperBoxes<PaperBoxInfo>(paperBoxes);
             }
         }
 
@@ -204,20 +162,6 @@ namespace JuDingPrinter.SDP_3
             }
         }
 
-        private LightInfo SwitchLight(string lightNumber, bool on)
-        {
-            lock (stateLock)
-            {
-                CheckOpen();
-                if (lightNumber == null || !lights.ContainsKey(lightNumber))
-                {
-                    return new LightInfo { IsLight = false };
-                }
-                lights[lightNumber] = on;
-                return new LightInfo { IsLight = true };
-            }
-        }
-
         private BoolInfo SetBlower(bool on)
         {
             lock (stateLock)
@@ -259,23 +203,11 @@ namespace JuDingPrinter.SDP_3
 
         /// <summary>The power-on state: lights and fan off, automatic mode, binder not initialised, trays, cartridges
         /// and staples full.</summary>
-        private void Restart()
+        protected override void Restart()
         {
             lock (stateLock)
             {
-                lights.Clear();
-                foreach (string number in LightNumbers)
-                {
-                    lights[number] = false;
-                }
-                for (int i = 0; i < inkBoxes.Length; i++)
-                {
-                    inkBoxes[i] = true;
-                }
-                for (int i = 0; i < paperBoxes.Length; i++)
-                {
-                    paperBoxes[i] = true;
-                }
+                base.Restart();
                 blowerOn = false;
                 binderManualMode = false;
                 binderInitialised = false;
