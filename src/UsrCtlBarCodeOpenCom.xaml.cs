@@ -28,7 +28,7 @@ namespace testInterface
         //扫码枪以回车结束
         private void txtBarCode_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Enter && btnStartWork.IsEnabled)
+            if (e.Key == Key.Enter)
             {
                 btnStartWork_Click(btnStartWork, e);
             }

@@ -12,6 +12,7 @@ namespace testInterface
         public VersionInfo()
         {
             InitializeComponent();
+            Owner = Application.Current.MainWindow;
             Assembly assembly = Assembly.GetExecutingAssembly();
             lblVersion.Content = "版本：V" + assembly.GetName().Version.ToString();
             lblDate.Content = "发布日期：" + Common.GetPe32Time(assembly.Location).ToString("yyyy-MM-dd");

@@ -39,7 +39,7 @@ namespace Xceed.Wpf.Toolkit
         Open
     }
 
-    /// <summary>A window drawn inside its WindowContainer: Open shows it, Closed hides it.</summary>
+    /// <summary>A window drawn inside its WindowContainer: Open shows it, Closed hides it; its caption bar's × closes it.</summary>
     public class ChildWindow : WindowControl
     {
         public ChildWindow()
@@ -63,6 +63,15 @@ namespace Xceed.Wpf.Toolkit
         public Visibility CancelVisibility { get; set; }
 
         public SizeToContent SizeToContent { get; set; }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (GetTemplateChild("PART_CloseButton") is Button closeButton)
+            {
+                closeButton.Click += (sender, e) => Close();
+            }
+        }
 
         public event EventHandler<CancelEventArgs> Closing;
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -45,7 +46,7 @@ namespace JuDingPrinter.Common
             {
                 return;
             }
-            foreach (Button btn in all)
+            foreach (Button btn in all.ToArray())
             {
                 if (select)
                 {
@@ -95,7 +96,9 @@ namespace JuDingPrinter.Common
 
         /// <summary>
         /// Adds one to &lt;name&gt;Count and to &lt;name&gt;SuccessCount or &lt;name&gt;FailCount of result, where name is the
-        /// button's name less its leading "btn"; logs and returns "caption：okText|failText".
+        /// button's name less its leading "btn"; when no counter has that name, the counter whose Description is the
+        /// caption (less a leading 开/关/获取) + 测试次数; else the name less a leading OpenClose/Open/Close/Check/Get against
+        /// the counter name less a leading "The". Logs and returns "caption：okText|failText".
         /// </summary>
         public static string CalculTestCount<T>(T result, Button btn, bool ok, string logFile, string okText, string failText)
         {
@@ -105,23 +108,47 @@ namespace JuDingPrinter.Common
             {
                 name = name.Substring(3);
             }
-            if (ReflectCommon.AddToProperty(result, p => string.Equals(p.Name, name + "Count", StringComparison.OrdinalIgnoreCase), 1))
+            string caption = RemoveLastChar(Common.GetBtnText(btn), SelectMark);
+            string stem = Regex.Replace(caption, "^(开|关|获取)", string.Empty);
+            string bareName = Regex.Replace(name, "^(OpenClose|Open|Close|Check|Get)", string.Empty, RegexOptions.IgnoreCase);
+            string outcome = ok ? "SuccessCount" : "FailCount";
+            if (!CountByName(result, name, outcome) && !CountByDescription(result, stem, ok) && !CountByName(result, bareName, outcome))
             {
-                string outcome = ok ? "SuccessCount" : "FailCount";
-                ReflectCommon.AddToProperty(result, p => string.Equals(p.Name, name + outcome, StringComparison.OrdinalIgnoreCase), 1);
+                CountByName(result, "The" + bareName, outcome);
             }
-            string text = RemoveLastChar(Common.GetBtnText(btn), SelectMark) + "：" + (ok ? okText : failText);
+            string text = caption + "：" + (ok ? okText : failText);
             log.WriteLog(logFile, text);
             return text;
+        }
+
+        /// <summary>Adds one to &lt;prefix&gt;Count and to &lt;prefix&gt;&lt;outcome&gt; (names ignoring case); false when there is no such counter.</summary>
+        private static bool CountByName(object result, string prefix, string outcome)
+        {
+            if (!ReflectCommon.AddToProperty(result, p => string.Equals(p.Name, prefix + "Count", StringComparison.OrdinalIgnoreCase), 1))
+            {
+                return false;
+            }
+            ReflectCommon.AddToProperty(result, p => string.Equals(p.Name, prefix + outcome, StringComparison.OrdinalIgnoreCase), 1);
+            return true;
+        }
+
+        /// <summary>Adds one to the counter described stem + 测试次数 and to its 测试成功次数 or 测试失败次数; false when there is none.</summary>
+        private static bool CountByDescription(object result, string stem, bool ok)
+        {
+            if (!ReflectCommon.AddToProperty(result, p => ReflectCommon.GetDescription(p) == stem + "测试次数", 1))
+            {
+                return false;
+            }
+            ReflectCommon.AddToProperty(result, p => ReflectCommon.GetDescription(p) == stem + (ok ? "测试成功次数" : "测试失败次数"), 1);
+            return true;
         }
 
         /// <summary>Counts by Description: caption + 测试次数 / 测试成功次数 / 测试失败次数, and adds elapsedMs to 测试耗时.</summary>
         public static void CalculTestCount<T>(T result, Button btn, bool ok, int elapsedMs)
         {
             string caption = RemoveLastChar(Common.GetBtnText(btn), SelectMark);
-            if (ReflectCommon.AddToProperty(result, p => ReflectCommon.GetDescription(p) == caption + "测试次数", 1))
+            if (CountByDescription(result, caption, ok))
             {
-                ReflectCommon.AddToProperty(result, p => ReflectCommon.GetDescription(p) == caption + (ok ? "测试成功次数" : "测试失败次数"), 1);
                 ReflectCommon.AddToProperty(result, p => ReflectCommon.GetDescription(p) == caption + "测试耗时", elapsedMs);
             }
         }
