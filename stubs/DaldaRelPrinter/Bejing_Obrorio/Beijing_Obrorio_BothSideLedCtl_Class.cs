@@ -1,6 +1,5 @@
 // Stand-in for DaldaRelPrinter.Bejing_Obrorio.Beijing_Obrorio_BothSideLedCtl_Class: the two-side LED board
 // (card entry lights, receipt exit light), simulated by JuDingPrinter's shared LightBoard.
-using System;
 using DaldaRelPrinter.Interface;
 using JuDingPrinter.allglb;
 
@@ -20,13 +19,13 @@ namespace DaldaRelPrinter.Bejing_Obrorio
         {
         }
 
-        /// <summary>Switches on the light called name (an EnumLightType name); "" = all lights of the board.</summary>
+        /// <summary>Switches on all lights of the board (name ""); any other name fails.</summary>
         public LightInfo TurnOnLight(string name)
         {
             return SwitchLight(Named(name), true);
         }
 
-        /// <summary>Switches off the light called name; "" = all lights of the board.</summary>
+        /// <summary>Switches off all lights of the board (name ""); any other name fails.</summary>
         public LightInfo TurnOffLight(string name)
         {
             return SwitchLight(Named(name), false);
@@ -34,12 +33,7 @@ namespace DaldaRelPrinter.Bejing_Obrorio
 
         private static JuDingPrinter.Interface.LightInfo.EnumLightType? Named(string name)
         {
-            LightInfo.EnumLightType light;
-            if (string.IsNullOrEmpty(name))
-            {
-                return JuDingPrinter.Interface.LightInfo.EnumLightType.ALL;
-            }
-            return Enum.TryParse(name, out light) ? LightChannels.Of(light) : null;
+            return string.IsNullOrEmpty(name) ? JuDingPrinter.Interface.LightInfo.EnumLightType.ALL : (JuDingPrinter.Interface.LightInfo.EnumLightType?)null;
         }
     }
 }

@@ -55,10 +55,5 @@ namespace JuDingPrinter.CommandRequest
             request = new CmdRequest(bytes);
             return true;
         }
-
-        public override string ToString()
-        {
-            return Text;
-        }
     }
 }

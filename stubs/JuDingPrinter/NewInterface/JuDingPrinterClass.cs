@@ -25,17 +25,10 @@ namespace JuDingPrinter
         {
         }
 
-        /// <summary>Opens com ("" = search) and expects a board of type ("" = any, "xxx：KEY" allowed).</summary>
+        /// <summary>Opens com ("" = search); the callers pass "" for type (any board).</summary>
         public JuDingPrinterClass(string type, string com)
             : base(com ?? string.Empty)
         {
-            string wanted = type != null && type.Contains("：") ? type.Split('：')[1] : type;
-            if (IsFindCOM && !string.IsNullOrEmpty(wanted) && wanted != CmdBoard.Model)
-            {
-                IsFindCOM = false;
-                Msg = "串口" + UsingCOM + "上的电路板型号为" + CmdBoard.Model + "，不是" + wanted;
-                UsingCOM = string.Empty;
-            }
             boardType = IsFindCOM ? CmdBoard.Model : string.Empty;
             largeBoardType = boardType;
             if (IsFindCOM)

@@ -23,6 +23,8 @@ namespace JuDingPrinter.SDP_2
         private const double HeaterLowLimit = 45.0;
         private const double HeaterSeconds = 5.0;
         private const double MachineBaseTemp = 26.0;
+        /// <summary>Share of the heater's rise over ambient that the machine interior takes on (60 °C heater → 34.75 °C).</summary>
+        private const double HeaterShareInMachine = 0.25;
         private const double MachineHighLimit = 40.0;
         private const double MachineSeconds = 60.0;
         private const int WasteInkFull = 100;
@@ -36,8 +38,6 @@ namespace JuDingPrinter.SDP_2
         private bool printLightOn;
         private bool relayOn;
         private bool heaterOn;
-        // The operator stands at the machine while testing; nothing the tool sends moves them.
-        private readonly bool someoneInFront = true;
         private int filmInChannel;
         private double heaterTemp = AmbientTemp;
         private double machineTemp = MachineBaseTemp;
@@ -212,12 +212,13 @@ namespace JuDingPrinter.SDP_2
             }
         }
 
+        /// <summary>Someone stands in front while the print light is lit.</summary>
         public BoolInfo IsSomeoneStandFront()
         {
             lock (stateLock)
             {
                 BeginMcb();
-                return Reply(someoneInFront, someoneInFront ? "有人" : "无人");
+                return Reply(printLightOn, printLightOn ? "有人" : "无人");
             }
         }
 
@@ -481,7 +482,7 @@ namespace JuDingPrinter.SDP_2
             lastUpdate = now;
             double heaterTarget = heaterOn && relayOn ? HeaterWorkTemp : AmbientTemp;
             heaterTemp = heaterTarget + (heaterTemp - heaterTarget) * Math.Exp(-seconds / HeaterSeconds);
-            double machineTarget = MachineBaseTemp + (heaterTemp - AmbientTemp) / 2;
+            double machineTarget = MachineBaseTemp + (heaterTemp - AmbientTemp) * HeaterShareInMachine;
             machineTemp = machineTarget + (machineTemp - machineTarget) * Math.Exp(-seconds / MachineSeconds);
         }
 

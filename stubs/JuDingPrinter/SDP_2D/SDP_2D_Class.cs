@@ -20,7 +20,6 @@ namespace JuDingPrinter.SDP_2D
         readonly int[] inkLevel = { 100, 100, 100, 100 };
         readonly bool[] hasPaper = { true, true };
         int wasteInk;
-        bool someoneInFront = true;                    // the tester stands in front of the machine
 
         public SDP_2D_Class()
         {
@@ -63,12 +62,13 @@ namespace JuDingPrinter.SDP_2D
             }
         }
 
+        /// <summary>Someone stands in front while one of the lights is lit.</summary>
         public BoolInfo IsSomeoneStandFront()
         {
             lock (stateLock)
             {
                 CheckOpen();
-                return new BoolInfo { TheBool = someoneInFront };
+                return new BoolInfo { TheBool = lights.Contains(true) };
             }
         }
 

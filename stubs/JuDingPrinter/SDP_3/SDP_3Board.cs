@@ -63,6 +63,12 @@ namespace JuDingPrinter.SDP_3
             }
         }
 
+        /// <summary>Whether one of the lights is lit (someone is then called to the machine).</summary>
+        protected bool AnyLightLit
+        {
+            get { return lights.ContainsValue(true); }
+        }
+
         private LightInfo SwitchLight(string lightNumber, bool on)
         {
             lock (stateLock)

@@ -9,8 +9,6 @@ namespace JuDingPrinter.SDP_3
         /// <summary>Light numbers the board knows: "1" the LED, "2" the guide light.</summary>
         private static readonly string[] LightNumbers = { "1", "2" };
 
-        private bool someoneInFront;
-
         /// <summary>Searches the ports for the board.</summary>
         public SDP_3_Class()
             : base(LightNumbers)
@@ -25,23 +23,13 @@ namespace JuDingPrinter.SDP_3
             Restart();
         }
 
-        /// <summary>The infrared sensor in front of the machine: TheBool true when someone stands there.</summary>
+        /// <summary>The infrared sensor in front of the machine: TheBool true when someone stands there, as while a light is lit.</summary>
         public BoolInfo IsSomeoneStandFront()
         {
             lock (stateLock)
             {
                 CheckOpen();
-                return new BoolInfo { TheBool = someoneInFront, LogString = "红外感应：" + (someoneInFront ? "有人" : "无人") };
-            }
-        }
-
-        /// <summary>The state of a freshly powered board: lights off, trays and cartridges filled, the tester in front.</summary>
-        protected override void Restart()
-        {
-            lock (stateLock)
-            {
-                base.Restart();
-                someoneInFront = true;
+                return new BoolInfo { TheBool = AnyLightLit, LogString = "红外感应：" + (AnyLightLit ? "有人" : "无人") };
             }
         }
     }

@@ -13,9 +13,6 @@ namespace JuDingPrinter.SDP_8
         /// <summary>Ink units in cartridges 1-4 at the start (cartridge 4 starts empty).</summary>
         private static readonly int[] StartInk = { 30, 18, 6, 0 };
 
-        /// <summary>Ink units each cartridge gives to the waste tank in one ink-system reset (head priming).</summary>
-        private const int PrimeUse = 1;
-
         private const int WasteCapacity = 100;
 
         private const int StartWaste = 80;
@@ -32,8 +29,6 @@ namespace JuDingPrinter.SDP_8
         private int wasteInk = StartWaste;
 
         private readonly int[] paperSheets = (int[])StartPaper.Clone();
-
-        private readonly bool[] leds = new bool[LedCount];
 
         protected readonly SimulatedPort inkPort;
 
@@ -86,113 +81,73 @@ namespace JuDingPrinter.SDP_8
         }
 
         /// <summary>Cartridge number → has ink; true when every cartridge has ink.</summary>
-        protected bool ReadInk(out SortedDictionary<int, bool> boxes, out string msg)
+        protected bool ReadInk(out SortedDictionary<int, bool> boxes)
         {
             inkPort.EnsureOpen();
             lock (boardLock)
             {
                 boxes = new SortedDictionary<int, bool>();
-                List<string> empty = new List<string>();
                 for (int i = 0; i < inkLevels.Length; i++)
                 {
                     boxes.Add(i + 1, inkLevels[i] > 0);
-                    if (inkLevels[i] <= 0)
-                    {
-                        empty.Add("墨盒" + (i + 1));
-                    }
                 }
-                msg = empty.Count == 0 ? "墨量充足" : string.Join("、", empty.ToArray()) + "无墨";
-                return empty.Count == 0;
+                return !boxes.ContainsValue(false);
             }
         }
 
-        protected bool ReadWasteInkFull(out string msg)
+        protected bool ReadWasteInkFull()
         {
             inkPort.EnsureOpen();
             lock (boardLock)
             {
-                msg = "废墨量" + wasteInk + "/" + WasteCapacity;
                 return wasteInk >= WasteCapacity;
             }
         }
 
-        /// <summary>Ink-system reset: primes the heads, drawing ink from each cartridge into the waste tank; refused when the tank is full.</summary>
-        protected bool ResetInkSystem(out string msg)
+        /// <summary>Ink-system reset: the cartridges and the waste-ink tank back as at the start.</summary>
+        protected bool ResetInkSystem()
         {
             inkPort.EnsureOpen();
             lock (boardLock)
             {
-                if (wasteInk >= WasteCapacity)
-                {
-                    msg = "废墨已满，墨系统不能复位";
-                    return false;
-                }
-                for (int i = 0; i < inkLevels.Length; i++)
-                {
-                    int use = Math.Min(PrimeUse, inkLevels[i]);
-                    inkLevels[i] -= use;
-                    wasteInk = Math.Min(WasteCapacity, wasteInk + use);
-                }
-                msg = "墨系统复位完成，废墨量" + wasteInk + "/" + WasteCapacity;
+                Array.Copy(StartInk, inkLevels, inkLevels.Length);
+                wasteInk = StartWaste;
                 return true;
             }
         }
 
         /// <summary>Tray number → has paper.</summary>
-        protected SortedDictionary<int, bool> ReadPaper(out string msg)
+        protected SortedDictionary<int, bool> ReadPaper()
         {
             paperPort.EnsureOpen();
             lock (boardLock)
             {
                 SortedDictionary<int, bool> trays = new SortedDictionary<int, bool>();
-                List<string> counts = new List<string>();
                 for (int i = 0; i < paperSheets.Length; i++)
                 {
                     trays.Add(i + 1, paperSheets[i] > 0);
-                    counts.Add("纸盒" + (i + 1) + "余" + paperSheets[i] + "张");
                 }
-                msg = string.Join("，", counts.ToArray());
                 return trays;
             }
         }
 
-        /// <summary>Paper-system reset: homes the paper path, feeding one sheet from each tray that has paper.</summary>
-        protected bool ResetPaperSystem(out string msg)
+        /// <summary>Paper-system reset: the trays back as at the start.</summary>
+        protected bool ResetPaperSystem()
         {
             paperPort.EnsureOpen();
             lock (boardLock)
             {
-                int fed = 0;
-                for (int i = 0; i < paperSheets.Length; i++)
-                {
-                    if (paperSheets[i] > 0)
-                    {
-                        paperSheets[i]--;
-                        fed++;
-                    }
-                }
-                msg = fed > 0 ? "纸系统复位完成，走纸" + fed + "张" : "纸盒均无纸，纸系统不能复位";
-                return fed > 0;
+                Array.Copy(StartPaper, paperSheets, paperSheets.Length);
+                return true;
             }
         }
 
-        /// <summary>Switches LED "1"-"6"; false for a number the board does not have.</summary>
-        protected bool SwitchLed(string lightNumber, bool on, out string msg)
+        /// <summary>Switches LED "1"-"6" (nothing on the board reads them back); false for a number the board does not have.</summary>
+        protected bool SwitchLed(string lightNumber, bool on)
         {
             paperPort.EnsureOpen();
             int number;
-            if (!int.TryParse(lightNumber, NumberStyles.None, CultureInfo.InvariantCulture, out number) || number < 1 || number > LedCount)
-            {
-                msg = "无此灯号：" + lightNumber;
-                return false;
-            }
-            lock (boardLock)
-            {
-                bool was = leds[number - 1];
-                leds[number - 1] = on;
-                msg = "LED" + number + (was == on ? "已是" : "已") + (on ? "亮" : "灭");
-                return true;
-            }
+            return int.TryParse(lightNumber, NumberStyles.None, CultureInfo.InvariantCulture, out number) && number >= 1 && number <= LedCount;
         }
     }
 }

@@ -30,46 +30,42 @@ namespace JuDingPrinter.SDP_8
         public bool Get_Remain_Ink(ref Dictionary<string, bool> dict, ref string msg)
         {
             SortedDictionary<int, bool> boxes;
-            string inkMsg;
-            string wasteMsg;
-            bool enough = ReadInk(out boxes, out inkMsg);
-            bool wasteFull = ReadWasteInkFull(out wasteMsg);
+            bool enough = ReadInk(out boxes);
             dict = new Dictionary<string, bool>();
-            dict.Add("0", !wasteFull);
+            dict.Add("0", !ReadWasteInkFull());
             foreach (KeyValuePair<int, bool> box in boxes)
             {
                 dict.Add(box.Key.ToString(), box.Value);
             }
-            msg = inkMsg + "，" + wasteMsg;
             return enough;
         }
 
         /// <summary>Tray number → has paper.</summary>
         public Dictionary<int, bool> PaperBoxInfo(ref string msg)
         {
-            return new Dictionary<int, bool>(ReadPaper(out msg));
+            return new Dictionary<int, bool>(ReadPaper());
         }
 
         public bool Reset_Ink(ref string msg)
         {
-            return ResetInkSystem(out msg);
+            return ResetInkSystem();
         }
 
         /// <summary>Resets the paper system.</summary>
         public bool Reset_Mcc(ref string msg)
         {
-            return ResetPaperSystem(out msg);
+            return ResetPaperSystem();
         }
 
         /// <summary>Turns LED "1"-"6" on; false for an unknown number.</summary>
         public bool Ligth_LED(string lightNumber, ref string msg)
         {
-            return SwitchLed(lightNumber, true, out msg);
+            return SwitchLed(lightNumber, true);
         }
 
         public bool Off_LED(string lightNumber, ref string msg)
         {
-            return SwitchLed(lightNumber, false, out msg);
+            return SwitchLed(lightNumber, false);
         }
     }
 }

@@ -28,8 +28,7 @@ namespace JuDingPrinter.SDP_8
         public List<InkBoxInfo> GetInkInfo()
         {
             SortedDictionary<int, bool> boxes;
-            string msg;
-            ReadInk(out boxes, out msg);
+            ReadInk(out boxes);
             List<InkBoxInfo> list = new List<InkBoxInfo>();
             foreach (KeyValuePair<int, bool> box in boxes)
             {
@@ -40,9 +39,8 @@ namespace JuDingPrinter.SDP_8
 
         public List<PaperBoxInfo> GetPaperInfo()
         {
-            string msg;
             List<PaperBoxInfo> list = new List<PaperBoxInfo>();
-            foreach (KeyValuePair<int, bool> tray in ReadPaper(out msg))
+            foreach (KeyValuePair<int, bool> tray in ReadPaper())
             {
                 list.Add(new PaperBoxInfo { BoxNumber = tray.Key.ToString(), HasPaper = tray.Value });
             }
@@ -52,37 +50,29 @@ namespace JuDingPrinter.SDP_8
         /// <summary>TheBool true when the waste-ink tank is full.</summary>
         public BoolInfo IsWasteInkFull()
         {
-            string msg;
-            bool full = ReadWasteInkFull(out msg);
-            return new BoolInfo { TheBool = full, LogString = msg };
+            return new BoolInfo { TheBool = ReadWasteInkFull() };
         }
 
         public BoolInfo ResetInk()
         {
-            string msg;
-            bool ok = ResetInkSystem(out msg);
-            return new BoolInfo { TheBool = ok, LogString = msg };
+            return new BoolInfo { TheBool = ResetInkSystem() };
         }
 
         public BoolInfo ResetPaper()
         {
-            string msg;
-            bool ok = ResetPaperSystem(out msg);
-            return new BoolInfo { TheBool = ok, LogString = msg };
+            return new BoolInfo { TheBool = ResetPaperSystem() };
         }
 
         /// <summary>Turns LED "1"-"6" on; IsLight is true when the board took the command.</summary>
         public LightInfo TurnOnLight(string lightNumber)
         {
-            string msg;
-            return new LightInfo { IsLight = SwitchLed(lightNumber, true, out msg) };
+            return new LightInfo { IsLight = SwitchLed(lightNumber, true) };
         }
 
         /// <summary>Turns LED "1"-"6" off; IsLight is true when the board took the command.</summary>
         public LightInfo TurnOffLight(string lightNumber)
         {
-            string msg;
-            return new LightInfo { IsLight = SwitchLed(lightNumber, false, out msg) };
+            return new LightInfo { IsLight = SwitchLed(lightNumber, false) };
         }
     }
 }

@@ -22,7 +22,7 @@ namespace JuDingPrinter.SDP_8B
         {
         }
 
-        /// <summary>Lights off, then the ink and paper resets; false when the ink system refuses (waste ink full).</summary>
+        /// <summary>Lights off, then the ink and paper resets.</summary>
         public BoolInfo Init()
         {
             lock (stateLock)

@@ -19,13 +19,14 @@ namespace JuDingPrinter.SDP_8B
         static readonly string[] TrayBox = { "1", "1", "1", "2" };
         static readonly int[] StartSheets = { 3, 0, 4, 1 };
 
+        const int StartWasteInk = 30;
+
         readonly int[] inkLevel;
         readonly int[] sheets = new int[StartSheets.Length];
         readonly Dictionary<string, bool> lights = new Dictionary<string, bool>();
-        int wasteInk = 30;
+        int wasteInk = StartWasteInk;
         bool addInkFault;
         bool lightGuideSwitched;
-        bool someoneInFront = true;                    // the tester stands in front of the machine
 
         /// <summary>A machine with the first inkBoxes ink boxes and the given light numbers, all lights off.</summary>
         public SDP_8B_Machine(int inkBoxes, params string[] lightNumbers)
@@ -69,52 +70,29 @@ namespace JuDingPrinter.SDP_8B
             return new BoolInfo { TheBool = addInkFault, LogString = addInkFault ? "上次排墨时有墨盒无墨" : "加墨正常" };
         }
 
+        /// <summary>Someone stands in front while one of the lights is lit.</summary>
         public BoolInfo IsSomeoneStandFront()
         {
-            return new BoolInfo { TheBool = someoneInFront };
+            return new BoolInfo { TheBool = lights.ContainsValue(true) };
         }
 
         /// <summary>
-        /// Ink-system reset: clears the add-ink fault and purges one unit from every box into the waste
-        /// tank; an empty box met on the way raises the fault again. Refused while the tank is full.
+        /// Ink-system reset: the boxes and the waste-ink tank back as at the start; a box that is empty then
+        /// raises the add-ink fault.
         /// </summary>
         public BoolInfo ResetInk()
         {
-            if (wasteInk >= WasteInkCapacity)
-            {
-                return new BoolInfo { TheBool = false, LogString = "废墨已满，墨系统不能复位" };
-            }
-            addInkFault = false;
-            int purged = 0;
-            for (int i = 0; i < inkLevel.Length; i++)
-            {
-                if (inkLevel[i] > 0)
-                {
-                    inkLevel[i]--;
-                    purged++;
-                }
-                else
-                {
-                    addInkFault = true;
-                }
-            }
-            wasteInk = Math.Min(WasteInkCapacity, wasteInk + purged);
-            return new BoolInfo { TheBool = true, LogString = "排墨" + purged + "份，废墨" + wasteInk + "/" + WasteInkCapacity };
+            Array.Copy(StartInk, inkLevel, inkLevel.Length);
+            wasteInk = StartWasteInk;
+            addInkFault = Array.IndexOf(inkLevel, 0) >= 0;
+            return new BoolInfo { TheBool = true };
         }
 
-        /// <summary>Paper-system reset: clears the paper path by picking and ejecting one sheet from every tray that has paper.</summary>
+        /// <summary>Paper-system reset: the trays back as at the start.</summary>
         public BoolInfo ResetPaper()
         {
-            int fed = 0;
-            for (int i = 0; i < sheets.Length; i++)
-            {
-                if (sheets[i] > 0)
-                {
-                    sheets[i]--;
-                    fed++;
-                }
-            }
-            return new BoolInfo { TheBool = true, LogString = "出纸" + fed + "张" };
+            Array.Copy(StartSheets, sheets, sheets.Length);
+            return new BoolInfo { TheBool = true };
         }
 
         /// <summary>IsLight is true when the board knows the light number and switched it.</summary>
@@ -147,9 +125,8 @@ namespace JuDingPrinter.SDP_8B
                 lights[number] = false;
             }
             lightGuideSwitched = false;
-            BoolInfo ink = ResetInk();
-            BoolInfo paper = ResetPaper();
-            return new BoolInfo { TheBool = ink.TheBool && paper.TheBool, LogString = ink.LogString + "；" + paper.LogString };
+            ResetInk();
+            return ResetPaper();
         }
     }
 }
