@@ -303,15 +303,15 @@ namespace testInterface
             {
                 foreach (var item in this.listInkBtns)
                 {
-                    item.IsEnabled = false;
+                    Common.SetBtnEnable(item, false);
                     listAllBtns.Remove(item);
                 }
             }
             // Without a control-board port only the ink checks can run, so the selection is
-            // replaced by the ink button list; this assigns the same list object, not a copy.
+            // replaced by a copy of the ink button list.
             if (!thePrinter.IsFindMcbCOM)
             {
-                this.listSelect = this.listInkBtns;
+                this.listSelect = new List<Button>(this.listInkBtns);
             }
             // instance is set in Window_Loaded; before that it is null.
             AutoTestCommon.TestInterface<SDP_2>(this.listSelect, this.instance, this.interval);
@@ -335,6 +335,13 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     Common.switch_button_state(this.gridSDP_2, true);
+                    // A port closed meanwhile (device unplugged) keeps the test groups disabled.
+                    if (!(this.thePrinter.IsFindMcbCOM || this.thePrinter.IsFindInkCOM || this.thePrinter.IsFindRfidCOM))
+                    {
+                        Common.switch_button_state(this.gbFunc, false);
+                        Common.switch_button_state(this.gbCheck, false);
+                        Common.switch_button_state(this.gbRfid, false);
+                    }
                     testRslt.testCount = ctucSDP_2.testCount;
                     testRslt.realTestCount = ctucSDP_2.realTestCount;
                     string msg = ctucSDP_2.PrintTestResult(ReflectCommon.GetClassProperties<TestResult>(testRslt));
@@ -390,6 +397,10 @@ namespace testInterface
                     return;
                 }
                 Common.FlushMemory();
+            }
+            if (this.thePrinter != null)
+            {
+                this.thePrinter.CloseCOM();
             }
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
             // A new delegate over the same method compares equal to the one added in
@@ -499,6 +510,8 @@ namespace testInterface
                             this.thePrinter.CloseCOM();
                             this.UsrCtlBarCom.btnSwitchCOM.Content = "打开串口";
                             Common.switch_button_state(this.gbFunc, false);
+                            Common.switch_button_state(this.gbCheck, false);
+                            Common.switch_button_state(this.gbRfid, false);
                             this.UsrCtlBarCom.btnSwitchCOM.IsEnabled = true;
                             this.Caption = title;
                         }
@@ -736,6 +749,7 @@ namespace testInterface
                         string errCode = string.Empty;
                         BoolInfo result = thePrinter.GetMotorStatus(ref errCode);
                         Common.SetBtnText(this.btnGetMotorStatus, btnText);
+                        Common.SetBtnEnable(this.btnGetMotorStatus, true);
                         msg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, this.btnGetMotorStatus,
                                                     result.TheBool, this.logFileName, "正常", "异常=>");
                         if (!result.TheBool)
@@ -751,9 +765,9 @@ namespace testInterface
                     }
                     catch (Exception ex)
                     {
-                        // An exception rethrown on this background thread is not caught by the
-                        // outer try and ends the process.
-                        throw ex;
+                        Common.SetBtnText(this.btnGetMotorStatus, btnText);
+                        Common.SetBtnEnable(this.btnGetMotorStatus, true);
+                        Common.UpdateMsgTxt(this.UsrCtlShowMsg.lbMsg, btnText + "操作异常：\r\n" + ex.Message);
                     }
                 });
                 newThread.IsBackground = true;
@@ -1197,29 +1211,37 @@ namespace testInterface
             btnText = Common.GetBtnText(this.btnResetSystem);
             try
             {
+                // Selection toggling is checked before the caption changes, so a click that only
+                // toggles the selection leaves the caption as it was.
+                if (this.ctucSDP_2.SwitchBtn(listSelect, this.btnResetSystem))
+                {
+                    return;
+                }
                 Common.SetBtnText(this.btnResetSystem, "正在检测...");
 
                 Thread newThread = new Thread(() =>
                 {
-                    // Selection toggling is checked on the worker thread, so in selection mode the
-                    // caption stays "正在检测..." because it is never restored.
-                    if (this.ctucSDP_2.SwitchBtn(listSelect, this.btnResetSystem))
+                    try
                     {
-                        return;
+                        bool result = thePrinter.ResetSystem().TheBool;
+                        // The countdown shows 39 down to 0, one second per step, 40 seconds in all.
+                        int count = 40;
+                        while (count-- > 0)
+                        {
+                            Common.SetBtnText(this.btnResetSystem, "正在检测（剩 " + count.ToString() + " 秒）");
+                            Thread.Sleep(1000);
+                        }
+                        Common.SetBtnText(this.btnResetSystem, btnText);
+                        string msg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, this.btnResetSystem,
+                            result, this.logFileName, "成功", "失败");
+                        Common.UpdateMsgTxt(this.UsrCtlShowMsg.lbMsg, msg);
+                        this.ctucSDP_2.JudgeCirTestingBtnStatus(listSelect, this.btnResetSystem);
                     }
-                    bool result = thePrinter.ResetSystem().TheBool;
-                    // The countdown shows 39 down to 0, one second per step, 40 seconds in all.
-                    int count = 40;
-                    while (count-- > 0)
+                    catch (Exception ex)
                     {
-                        Common.SetBtnText(this.btnResetSystem, "正在检测（剩 " + count.ToString() + " 秒）");
-                        Thread.Sleep(1000);
+                        Common.SetBtnText(this.btnResetSystem, btnText);
+                        Common.UpdateMsgTxt(this.UsrCtlShowMsg.lbMsg, Common.RemoveLastChar(btnText, "√") + "操作异常：" + ex.Message);
                     }
-                    Common.SetBtnText(this.btnResetSystem, btnText);
-                    string msg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, this.btnResetSystem,
-                        result, this.logFileName, "成功", "失败");
-                    Common.UpdateMsgTxt(this.UsrCtlShowMsg.lbMsg, msg);
-                    this.ctucSDP_2.JudgeCirTestingBtnStatus(listSelect, this.btnResetSystem);
                 });
                 newThread.IsBackground = true;
                 newThread.Start();

@@ -256,6 +256,9 @@ namespace testInterface
                     delegate
                     {
                         Common.switch_button_state(gridSDP_2C, true);
+                        // A port closed meanwhile (device unplugged) keeps the function buttons
+                        // disabled.
+                        Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
                         // The round counters live in the control, so they are copied into testRslt
                         // just before the report is built; otherwise the report would show zero
                         // rounds.
@@ -319,6 +322,10 @@ namespace testInterface
                 }
                 // Memory is flushed only when the user confirms a self-initiated close.
                 Common.FlushMemory();
+            }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
             ((HwndSource)PresentationSource.FromVisual(this)).RemoveHook(new HwndSourceHook(WndProc));
         }
@@ -840,6 +847,8 @@ namespace testInterface
                         () =>
                         {
                             this.UpdateWindowTitle(title + "（串口：" + thePrinter.UsingCOM + "）");
+                            // The function buttons open once a barcode has been entered.
+                            Common.switch_button_state(gbFunc, !string.IsNullOrEmpty(strBarCode));
                             Common.switch_button_state(listUnUseBtns, false);
                             ctucSDP_2C.btnStopTest.IsEnabled = false;
                             ucbcocSDP_2C.btnSwitchCOM.IsEnabled = true;

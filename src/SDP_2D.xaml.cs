@@ -144,7 +144,7 @@ namespace testInterface
                             return IntPtr.Zero;
 
                         //转换为字符串，得出被拔出的COM口号
-                        string comString = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        string comString = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         //判断是否是使用的COM口
                         if (comString != thePrinter.UsingCOM)
                             return IntPtr.Zero;
@@ -642,8 +642,10 @@ namespace testInterface
                 // Controls, counters and the message box have to be touched on the UI thread.
                 Dispatcher.Invoke(new Action(() =>
                 {
-                    // The whole grid is re-enabled, undoing the disable done at loop start.
+                    // The whole grid is re-enabled, undoing the disable done at loop start; a port
+                    // closed meanwhile (device unplugged) keeps the function buttons disabled.
                     Common.switch_button_state(gridSDP_2D, true);
+                    Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
 
                     testRslt.testCount = ctucSDP_2D.testCount;
                     testRslt.realTestCount = ctucSDP_2D.realTestCount;
@@ -708,6 +710,10 @@ namespace testInterface
                 }
                 // Memory is flushed only on the confirmed user close path.
                 Common.FlushMemory();
+            }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
             (PresentationSource.FromVisual(this) as HwndSource).RemoveHook(WndProc);
         }
@@ -1199,6 +1205,8 @@ namespace testInterface
                 {
                     UpdateWindowTitle(title + "（串口：" + thePrinter.UsingCOM + "）");
                     ctucSDP_2D.btnStopTest.IsEnabled = false;
+                    // The function buttons open once a barcode has been entered.
+                    Common.switch_button_state(gbFunc, !string.IsNullOrEmpty(strBarCode));
                     // Hand sensor 1 is disabled again each time the port is found.
                     btnIsTakeAwayScroll.IsEnabled = false;
 

@@ -157,6 +157,9 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     Common.switch_button_state(gridSDP_3, true);
+                    // A port closed meanwhile (device unplugged) keeps the function buttons
+                    // disabled.
+                    Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
                     testRslt.testCount = ctucSDP_3.testCount;
                     testRslt.realTestCount = ctucSDP_3.realTestCount;
                     string result = ctucSDP_3.PrintTestResult(ReflectCommon.GetClassProperties<TestResult>(testRslt));
@@ -203,6 +206,10 @@ namespace testInterface
                     return;
                 }
                 Common.FlushMemory();
+            }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
             // This still runs when closeSelf is false, so a close from the parent also unhooks the
             // window.
@@ -344,11 +351,11 @@ namespace testInterface
             {
                 if (ctucSDP_3.SwitchBtn(listSelect, btnPaperOne))
                     return;
+                // The count goes up before the device call, so a call that throws still counts as
+                // an attempt and adds to the failure count.
+                testRslt.PaperOneCount++;
                 List<JuDingPrinter.Interface.PaperBoxInfo> thePaperInfo = thePrinter.GetPaperInfo();
                 string forShow = "纸张一测试：\r\n";
-                // The attempt count goes up after GetPaperInfo, so if that call throws, only the
-                // failure count grows and the totals no longer add up.
-                testRslt.PaperOneCount++;
                 forShow += string.Format("纸盒{0}：{1}  ", 1, thePaperInfo[0].HasPaper ? "有纸" : "无纸") + "\r\n";
                 testRslt.PaperOneSuccessCount++;
                 Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, forShow);
@@ -388,33 +395,43 @@ namespace testInterface
                         // cartridge has reported ink, whichever comes first. For example, choosing
                         // "3" allows polling for up to three minutes, at about twenty polls per
                         // second.
-                        while ((DateTime.Now - startTime).TotalMinutes < testTimespan)
+                        try
                         {
-                            if (checkInks.Count >= total)
+                            while ((DateTime.Now - startTime).TotalMinutes < testTimespan)
                             {
-                                // forShow gathers every line and is written to the log in a single
-                                // call when the loop ends.
-                                forShow += total.ToString() + "个墨水测试结束\r\n";
-                                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, total.ToString() + "个墨水测试结束\r\n");
-                                break;
-                            }
-                            theR = thePrinter.GetInkInfo();
-                            // total is taken from the first read before the thread starts, so each
-                            // later poll must return at least that many entries.
-                            for (int i = 1; i <= total; i++)
-                            {
-                                // Once a cartridge has shown ink it is not reported again, so each
-                                // cartridge is logged once, the first time it reads as inked.
-                                if (checkInks.Contains(theR[i - 1]))
-                                    continue;
-                                if (theR[i - 1].HasInk)
+                                if (checkInks.Count >= total)
                                 {
-                                    checkInks.Add(theR[i - 1]);
-                                    forShow += "墨盒" + i.ToString() + "：有墨\r\n";
-                                    Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, "墨盒" + i.ToString() + "：有墨\r\n");
+                                    // forShow gathers every line and is written to the log in a single
+                                    // call when the loop ends.
+                                    forShow += total.ToString() + "个墨水测试结束\r\n";
+                                    Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, total.ToString() + "个墨水测试结束\r\n");
+                                    break;
                                 }
+                                theR = thePrinter.GetInkInfo();
+                                // total is taken from the first read before the thread starts, so a
+                                // later poll with fewer entries ends the loop through the catch below.
+                                for (int i = 1; i <= total; i++)
+                                {
+                                    // Once a cartridge has shown ink it is not reported again, so each
+                                    // cartridge is logged once, the first time it reads as inked.
+                                    if (checkInks.Contains(theR[i - 1]))
+                                        continue;
+                                    if (theR[i - 1].HasInk)
+                                    {
+                                        checkInks.Add(theR[i - 1]);
+                                        forShow += "墨盒" + i.ToString() + "：有墨\r\n";
+                                        Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, "墨盒" + i.ToString() + "：有墨\r\n");
+                                    }
+                                }
+                                Thread.Sleep(50);
                             }
-                            Thread.Sleep(50);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A failed poll (for example the device unplugged) ends the loop; the
+                            // controls are still reset below.
+                            forShow += "循环测试墨水异常：" + ex.Message + "\r\n";
+                            Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, "循环测试墨水异常：" + ex.Message + "\r\n");
                         }
                         // UI controls can only be changed on the dispatcher thread, so the
                         // controls are reset and the summary is written from here. The combobox
@@ -422,10 +439,10 @@ namespace testInterface
                         // loop used.
                         this.Dispatcher.Invoke(new Action(() =>
                         {
-                            if (checkInks.Count < total)
+                            if (checkInks.Count < total && (DateTime.Now - startTime).TotalMinutes >= testTimespan)
                             {
-                                // Fewer inked cartridges than total means the loop ended because
-                                // time ran out.
+                                // Fewer inked cartridges than total once the time is up means the
+                                // loop ended because time ran out.
                                 Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, "检测时间超过预定时间：" + cbboxTestTimeSpan.SelectedItem.ToString() + "分钟，本次测试自动结束。\r\n");
                             }
                             cbboxTestTimeSpan.IsEnabled = true;

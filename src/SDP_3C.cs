@@ -170,9 +170,9 @@ namespace testInterface
                                 return IntPtr.Zero;
                         }
 
-                        // Example: a structure at 0x1000 puts the port name at 0x100C. ToInt32
-                        // truncates pointers in a 64-bit process.
-                        IntPtr pName = new IntPtr(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed)));
+                        // Example: a structure at 0x1000 puts the port name at 0x100C. ToInt64
+                        // keeps the whole pointer in a 64-bit process.
+                        IntPtr pName = new IntPtr(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed)));
                         string usbName = Marshal.PtrToStringUni(pName);
                         // A removal of any other port, for example another USB serial adapter,
                         // leaves the session alone.
@@ -300,7 +300,9 @@ namespace testInterface
                     Dispatcher.Invoke(
                         new Action(() =>
                         {
-                            Common.switch_button_state(gbFunc, true);
+                            // A port closed meanwhile (device unplugged) keeps the function
+                            // buttons disabled.
+                            Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
                             // The round counts come from the circle-test control, while the
                             // per-function counts were collected in testRslt by the handlers.
                             testRslt.testCount = ctucSDP_3C.testCount;
@@ -363,6 +365,10 @@ namespace testInterface
                     return;
                 }
                 Common.FlushMemory();
+            }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
             // FromVisual returns null once the window has no HwndSource, and RemoveHook would then
             // throw.
@@ -648,12 +654,12 @@ namespace testInterface
                 }
 
                 //如果正常测试中只打开一个那继续下去方法按钮肯定无效的，否则可以正常进行方法按钮的检测
+                //测试加1
+                testRslt.GetPaperCount++;
+
                 var listPaperInfo = thePrinter.GetPaperInfo();
 
                 string boxInfo = "查询纸张测试：\r\n";
-
-                //测试加1
-                testRslt.GetPaperCount++;
 
                 for (int i = 0; i < listPaperInfo.Count; i++)
                 {
@@ -891,15 +897,13 @@ namespace testInterface
             {
                 string msg = string.Empty;
                 string sBadSensor = string.Empty;
-                // The sensor query runs before the SwitchBtn check, so the device is polled even
-                // when the click only toggles selection.
-                BoolInfo result = thePrinter.GetAllSensorStatus(ref sBadSensor);
 
                 //先进行循环测试检测
                 if (ctucSDP_3C.SwitchBtn(listSelect, btnCheckSensorStatus))
                 {
                     return;
                 }
+                BoolInfo result = thePrinter.GetAllSensorStatus(ref sBadSensor);
                 //如果正常测试中只打开一个那继续下去方法按钮肯定无效的，否则可以正常进行方法按钮的检测
                 msg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnCheckSensorStatus, result.TheBool, logFileName, "状态正常", "状态异常");
 
@@ -1047,10 +1051,11 @@ namespace testInterface
                     return;
                 }
                 //如果正常测试中只打开一个那继续下去方法按钮肯定无效的，否则可以正常进行方法按钮的检测
+                //测试加1
+                testRslt.GetBinderModeCount++;
                 string str = name + "：";
                 BoolInfo result = thePrinter.GetBinderMode();
-                // true means manual mode. Only success and fail are counted here, so
-                // GetBinderModeCount stays zero.
+                // true means manual mode.
                 str += result.TheBool ? "手动模式" : "自动模式";
 
                 Common.UpdateMsgTxt(UsrCtlShowMsg.lbMsg, str);
