@@ -299,9 +299,9 @@ namespace testInterface
 
         private void CtucFXP_2_StartCircleTestEvent(object sender, RoutedEventArgs e)
         {
-            // thePrinter is created only by the background Init thread, so starting a cycle before
-            // Init finishes would dereference null here.
-            if (!thePrinter.IsFindCOM)
+            // thePrinter is created only by the background Init thread, so before Init has made it
+            // a cycle is refused like one without a port.
+            if (thePrinter == null || !thePrinter.IsFindCOM)
             {
                 MessageBox.Show("未找到串口！请重新打开本窗口进行查找串口！");
                 return;

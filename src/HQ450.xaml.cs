@@ -292,8 +292,9 @@ namespace testInterface
         /// </summary>
         void CtucHQ450_StartCircleTestEvent(object sender, RoutedEventArgs e)
         {
-            // A loop test is refused until a port has been found.
-            if (!thePrinter.IsFindCOM)
+            // A loop test is refused until a port has been found, also while Init has not made
+            // the printer object yet.
+            if (thePrinter == null || !thePrinter.IsFindCOM)
             {
                 MessageBox.Show("未找到串口！请重新打开本窗口进行查找串口！");
                 return;
@@ -388,7 +389,7 @@ namespace testInterface
                         // three-field header, so its address is lParam plus the size of
                         // DEV_BROADCAST_PORT_Fixed (12 bytes for three UInt32 fields). Adding a
                         // field to that struct would shift the read and yield a wrong name.
-                        string comName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        string comName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         // Other serial devices may be unplugged while testing; only removal of the
                         // port this printer uses closes the connection.
                         if (comName != thePrinter.UsingCOM)
@@ -440,12 +441,12 @@ namespace testInterface
                 }
 
                 HQ450SensorOpenStatus res = thePrinter.GetSensorOpenStatus();
-                // An invalid reply returns before CalculTestCount, so the failure is logged but
-                // not counted in the test results.
+                // An invalid reply is counted (and logged) as a failure before returning.
                 if (!res.isThisValid)
                 {
                     Common.UpdateMsgTxt(ucsmHQ450.lbMsg, btnText + "：失败");
-                    log.WriteLog(logfile, btnText + "：失败");
+                    AutoTestCommon.CalculTestCount<HQ450.TestResult>(testRslt, btnSearchSensor, false, logfile, "成功", "失败");
+                    ctucHQ450.JudgeCirTestingBtnStatus(listSelect, btnSearchSensor);
                     return;
                 }
 
@@ -631,59 +632,76 @@ namespace testInterface
                 // The button stays disabled until the 120-second countdown ends, which blocks a
                 // second print being started.
                 Common.SetBtnEnable(btnPrint, false);
+                // A new print polls again, even after an unplug or a cancelled close has set
+                // isQuit.
+                isQuit = false;
 
                 Thread t = new Thread(() =>
                 {
-                    // This selection check runs on the worker thread; if it returns here, the
-                    // print button is not enabled again.
-                    if (ctucHQ450.SwitchBtn(listSelect, btnPrint))
+                    try
                     {
-                        return;
+                        // This selection check runs on the worker thread; if it returns here, the
+                        // print button is enabled again first.
+                        if (ctucHQ450.SwitchBtn(listSelect, btnPrint))
+                        {
+                            Common.SetBtnEnable(btnPrint, true);
+                            return;
+                        }
+
+                        int filmSizeNo = 0; int infoTypeNo = 0;
+                        string filmSize = string.Empty; string infoType = string.Empty;
+                        // The combo box text can only be read on the UI thread, so it is fetched
+                        // through the dispatcher.
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            filmSize = comboBox1.Text;
+                            infoType = comboBox2.Text;
+                        }));
+
+                        // Text that does not match any option leaves the number at 0.
+                        if (filmSize == "8*10") filmSizeNo = 1;
+                        else if (filmSize == "10*12") filmSizeNo = 2;
+                        else if (filmSize == "11*14") filmSizeNo = 3;
+                        else if (filmSize == "14*17") filmSizeNo = 4;
+
+                        if (infoType == "灰度图像") infoTypeNo = 1;
+                        else if (infoType == "胸片图像") infoTypeNo = 2;
+                        else if (infoType == "胃片图像") infoTypeNo = 3;
+                        else if (infoType == "CT图像") infoTypeNo = 4;
+
+                        string msg = AutoTestCommon.CalculTestCount<HQ450.TestResult>(testRslt, btnPrint, thePrinter.printSample(filmSizeNo, infoTypeNo), logfile, "已经接受打印命令，需等待2分钟", "打印出错");
+                        // Printing is set only after printSample returns, so polling starts once the
+                        // command has been sent, whatever its result.
+                        Printing = true;
+                        ThreadPool.QueueUserWorkItem(new WaitCallback(CheckPrintState), null);
+                        Common.UpdateMsgTxt(ucsmHQ450.lbMsg, msg);
+                        Common.SetBtnText(btnPrint, "打印中...");
+                        // The fixed countdown matches the roughly two-minute print time given in the
+                        // success text; it does not wait for the printer to report completion.
+                        int deltaS = 120;
+                        while (deltaS-- > 0)
+                        {
+                            Common.SetBtnText(btnPrint, "打印中(剩 " + deltaS.ToString() + " 秒)");
+                            Thread.Sleep(1000);
+                        }
+                        Common.SetBtnText(btnPrint, btnText);
+                        log.WriteLog(logfile, msg);
+
+                        ctucHQ450.JudgeCirTestingBtnStatus(listSelect, btnPrint);
+                        // Clearing Printing ends the CheckPrintState loop.
+                        Printing = false;
+                        Common.SetBtnEnable(btnPrint, true);
                     }
-
-                    int filmSizeNo = 0; int infoTypeNo = 0;
-                    string filmSize = string.Empty; string infoType = string.Empty;
-                    // The combo box text can only be read on the UI thread, so it is fetched
-                    // through the dispatcher.
-                    this.Dispatcher.Invoke(new Action(() =>
+                    catch (Exception ex)
                     {
-                        filmSize = comboBox1.Text;
-                        infoType = comboBox2.Text;
-                    }));
-
-                    // Text that does not match any option leaves the number at 0.
-                    if (filmSize == "8*10") filmSizeNo = 1;
-                    else if (filmSize == "10*12") filmSizeNo = 2;
-                    else if (filmSize == "11*14") filmSizeNo = 3;
-                    else if (filmSize == "14*17") filmSizeNo = 4;
-
-                    if (infoType == "灰度图像") infoTypeNo = 1;
-                    else if (infoType == "胸片图像") infoTypeNo = 2;
-                    else if (infoType == "胃片图像") infoTypeNo = 3;
-                    else if (infoType == "CT图像") infoTypeNo = 4;
-
-                    string msg = AutoTestCommon.CalculTestCount<HQ450.TestResult>(testRslt, btnPrint, thePrinter.printSample(filmSizeNo, infoTypeNo), logfile, "已经接受打印命令，需等待2分钟", "打印出错");
-                    // Printing is set only after printSample returns, so polling starts once the
-                    // command has been sent, whatever its result.
-                    Printing = true;
-                    ThreadPool.QueueUserWorkItem(new WaitCallback(CheckPrintState), null);
-                    Common.UpdateMsgTxt(ucsmHQ450.lbMsg, msg);
-                    Common.SetBtnText(btnPrint, "打印中...");
-                    // The fixed countdown matches the roughly two-minute print time given in the
-                    // success text; it does not wait for the printer to report completion.
-                    int deltaS = 120;
-                    while (deltaS-- > 0)
-                    {
-                        Common.SetBtnText(btnPrint, "打印中(剩 " + deltaS.ToString() + " 秒)");
-                        Thread.Sleep(1000);
+                        // A printer call that throws here ends the print: polling stops and the
+                        // button gets its text back and is enabled again.
+                        Printing = false;
+                        Common.SetBtnText(btnPrint, btnText);
+                        Common.SetBtnEnable(btnPrint, true);
+                        log.WriteLog(logfile, btnText + "操作异常：" + ex.Message);
+                        Common.UpdateMsgTxt(ucsmHQ450.lbMsg, btnText + "操作异常：" + ex.Message);
                     }
-                    Common.SetBtnText(btnPrint, btnText);
-                    log.WriteLog(logfile, msg);
-
-                    ctucHQ450.JudgeCirTestingBtnStatus(listSelect, btnPrint);
-                    // Clearing Printing ends the CheckPrintState loop.
-                    Printing = false;
-                    Common.SetBtnEnable(btnPrint, true);
                 });
                 t.IsBackground = true;
                 t.Start();
@@ -708,12 +726,13 @@ namespace testInterface
                 }
 
                 HQ450StatusStruct res = thePrinter.GetPrinterStatus();
-                // As with the sensor query, an invalid struct returns before any count is
-                // recorded.
+                // As with the sensor query, an invalid struct is counted as a failure before
+                // returning.
                 if (!res.isThisStructValidate)
                 {
                     Common.UpdateMsgTxt(ucsmHQ450.lbMsg, btnText + "：失败");
-                    log.WriteLog(logfile, btnText + "：失败");
+                    AutoTestCommon.CalculTestCount<HQ450.TestResult>(testRslt, btnGetPrinterStatus, false, logfile, "成功", "失败");
+                    ctucHQ450.JudgeCirTestingBtnStatus(listSelect, btnGetPrinterStatus);
                     return;
                 }
 
@@ -901,6 +920,14 @@ namespace testInterface
                 if (!string.IsNullOrEmpty(lastUsingCOM))
                 {
                     thePrinter = new JuDingPrinter.HQ450.HQ450Class(lastUsingCOM);
+
+                    // As in OpenCOM, a saved port that no longer holds the printer falls back to
+                    // the automatic search.
+                    if (!thePrinter.IsFindCOM)
+                    {
+                        thePrinter = null;
+                        thePrinter = new JuDingPrinter.HQ450.HQ450Class();
+                    }
                 }
                 else
                 {

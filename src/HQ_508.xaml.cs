@@ -99,7 +99,11 @@ namespace testInterface
                 listAllBtns = new List<Button> { btnGetPrinterStatus, btnSearchSensor, btnCheckError, btnClearError, btnPrint };
                 string lastCom = Common.GetLastCom(LastComPath);
                 if (!string.IsNullOrEmpty(lastCom))
+                {
                     thePrinter = new HQ_508_Class(lastCom);
+                    if (thePrinter.IsFindCOM == false)
+                        thePrinter = new HQ_508_Class();
+                }
                 else
                     thePrinter = new HQ_508_Class();
                 AfterInitProcess();
@@ -228,14 +232,14 @@ namespace testInterface
                 HQ_PrinterInfo.StructSensorStatus sss = thePrinter.GetSensorAllStatus();
                 if (sss.isThisValid == false)
                 {
+                    // An invalid read is counted (and logged) as a failure before returning.
                     Common.UpdateMsgTxt(ucsmHQ_508.lbMsg, btnText + "：失败");
-                    log.WriteLog(logfile, btnText + "：失败");
+                    AutoTestCommon.CalculTestCount(testRslt, btnSearchSensor, false, logfile, "成功", "失败");
+                    ctucHQ_508.JudgeCirTestingBtnStatus(listSelect, btnSearchSensor);
                     return;
                 }
                 else
                 {
-                    // The counters are only updated on a valid read, because the invalid path
-                    // returns first and only logs the failure.
                     string msg = AutoTestCommon.CalculTestCount(testRslt, btnSearchSensor, sss.isThisValid, logfile, "成功", "失败");
                     Common.UpdateMsgTxt(ucsmHQ_508.lbMsg, msg);
                 }
@@ -349,90 +353,109 @@ namespace testInterface
             {
                 btnText = AutoTestCommon.RemoveLastChar(Common.GetBtnText(btnPrint), "√");
                 Common.SetBtnEnable(btnPrint, false);
+                // A new print polls again, even after an unplug or a cancelled close has set
+                // isQuit.
+                isQuit = false;
                 //Thread线程只将btnPrint.Content属性当作值使用，而不更改该按钮属性，故此处不需用委托更新
                 Thread th = new Thread(() =>
                 {
-                    // In circle-test selection mode SwitchBtn only toggles this button's selection
-                    // and returns true, so nothing is printed. btnPrint was already disabled above
-                    // and stays disabled on this path.
-                    if (ctucHQ_508.SwitchBtn(listSelect, btnPrint))
-                        return;
-                    // A size or type text that matches no case leaves sampleSize_none or the
-                    // default type, and that value is still sent to the printer.
-                    HQ_PrinterInfo.emSampleSize sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_none;
-                    HQ_PrinterInfo.emSampleType sampleType = default(HQ_PrinterInfo.emSampleType);
-                    string strSampleSize = string.Empty;
-                    string strSampelType = string.Empty;
-                    string msg = string.Empty;
-                    this.Dispatcher.Invoke(new Action(() =>
+                    try
                     {
-                        strSampleSize = cbboxSize.Text;
-                        strSampelType = cbboxType.Text;
-                    }));
-                    //打印尺寸
-                    switch (strSampleSize)
-                    {
-                        case "8*10":
-                            sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_8_10;
-                            break;
-                        case "10*12":
-                            sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_10_12;
-                            break;
-                        case "11*14":
-                            sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_11_14;
-                            break;
-                        case "14*17":
-                            sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_14_17;
-                            break;
-                        default:
-                            break;
-                    }
+                        // In circle-test selection mode SwitchBtn only toggles this button's selection
+                        // and returns true, so nothing is printed. btnPrint was already disabled above
+                        // and is enabled again on this path.
+                        if (ctucHQ_508.SwitchBtn(listSelect, btnPrint))
+                        {
+                            Common.SetBtnEnable(btnPrint, true);
+                            return;
+                        }
+                        // A size or type text that matches no case leaves sampleSize_none or the
+                        // default type, and that value is still sent to the printer.
+                        HQ_PrinterInfo.emSampleSize sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_none;
+                        HQ_PrinterInfo.emSampleType sampleType = default(HQ_PrinterInfo.emSampleType);
+                        string strSampleSize = string.Empty;
+                        string strSampelType = string.Empty;
+                        string msg = string.Empty;
+                        this.Dispatcher.Invoke(new Action(() =>
+                        {
+                            strSampleSize = cbboxSize.Text;
+                            strSampelType = cbboxType.Text;
+                        }));
+                        //打印尺寸
+                        switch (strSampleSize)
+                        {
+                            case "8*10":
+                                sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_8_10;
+                                break;
+                            case "10*12":
+                                sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_10_12;
+                                break;
+                            case "11*14":
+                                sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_11_14;
+                                break;
+                            case "14*17":
+                                sampleSize = HQ_PrinterInfo.emSampleSize.sampleSize_14_17;
+                                break;
+                            default:
+                                break;
+                        }
 
-                    //打印样板图像类型
-                    switch (strSampelType)
-                    {
-                        case "灰度图像":
-                            sampleType = HQ_PrinterInfo.emSampleType.sampleType_grayscale;
-                            break;
-                        case "胸片图像":
-                            sampleType = HQ_PrinterInfo.emSampleType.sampleType_chest;
-                            break;
-                        case "胃片图像":
-                            sampleType = HQ_PrinterInfo.emSampleType.sampleType_stomach;
-                            break;
-                        case "CT图像":
-                            sampleType = HQ_PrinterInfo.emSampleType.sampleType_CT;
-                            break;
-                        default:
-                            break;
-                    }
-                    msg = AutoTestCommon.CalculTestCount(testRslt, btnPrint, thePrinter.printSample(sampleSize, sampleType), logfile, "已经接受打印命令，需等待2分钟", "打印出错");
-                    // Printing must be set before the monitor thread starts, because
-                    // CheckPrintState exits at once if it finds Printing false.
-                    Printing = true;
+                        //打印样板图像类型
+                        switch (strSampelType)
+                        {
+                            case "灰度图像":
+                                sampleType = HQ_PrinterInfo.emSampleType.sampleType_grayscale;
+                                break;
+                            case "胸片图像":
+                                sampleType = HQ_PrinterInfo.emSampleType.sampleType_chest;
+                                break;
+                            case "胃片图像":
+                                sampleType = HQ_PrinterInfo.emSampleType.sampleType_stomach;
+                                break;
+                            case "CT图像":
+                                sampleType = HQ_PrinterInfo.emSampleType.sampleType_CT;
+                                break;
+                            default:
+                                break;
+                        }
+                        msg = AutoTestCommon.CalculTestCount(testRslt, btnPrint, thePrinter.printSample(sampleSize, sampleType), logfile, "已经接受打印命令，需等待2分钟", "打印出错");
+                        // Printing must be set before the monitor thread starts, because
+                        // CheckPrintState exits at once if it finds Printing false.
+                        Printing = true;
 
-                    Thread thGetPrinterStatus = new Thread(() =>
-                    {
-                            CheckPrintState(null);
-                        });
-                    thGetPrinterStatus.IsBackground = true;
-                    thGetPrinterStatus.Start();
-                    Common.UpdateMsgTxt(ucsmHQ_508.lbMsg, msg);
-                    Common.SetBtnText(btnPrint, "打印中...");
-                    // The countdown starts at 120 and shows 119 down to 0, one second each, so it
-                    // lasts about 120 seconds, matching the two-minute wait in the message.
-                    for (int i = 120; i-- > 0;)
-                    {
-                        Common.SetBtnText(btnPrint, "打印中(剩 " + i.ToString() + " 秒)");
-                        Thread.Sleep(1000);
-                    }
-                    Common.SetBtnText(btnPrint, btnText);
-                    log.WriteLog(logfile, msg);
+                        Thread thGetPrinterStatus = new Thread(() =>
+                        {
+                                CheckPrintState(null);
+                            });
+                        thGetPrinterStatus.IsBackground = true;
+                        thGetPrinterStatus.Start();
+                        Common.UpdateMsgTxt(ucsmHQ_508.lbMsg, msg);
+                        Common.SetBtnText(btnPrint, "打印中...");
+                        // The countdown starts at 120 and shows 119 down to 0, one second each, so it
+                        // lasts about 120 seconds, matching the two-minute wait in the message.
+                        for (int i = 120; i-- > 0;)
+                        {
+                            Common.SetBtnText(btnPrint, "打印中(剩 " + i.ToString() + " 秒)");
+                            Thread.Sleep(1000);
+                        }
+                        Common.SetBtnText(btnPrint, btnText);
+                        log.WriteLog(logfile, msg);
 
-                    ctucHQ_508.JudgeCirTestingBtnStatus(listSelect, btnPrint);
-                    // Clearing Printing here ends the CheckPrintState loop after its current pass.
-                    Printing = false;
-                    Common.SetBtnEnable(btnPrint, true);
+                        ctucHQ_508.JudgeCirTestingBtnStatus(listSelect, btnPrint);
+                        // Clearing Printing here ends the CheckPrintState loop after its current pass.
+                        Printing = false;
+                        Common.SetBtnEnable(btnPrint, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        // A printer call that throws here ends the print: polling stops and the
+                        // button gets its text back and is enabled again.
+                        Printing = false;
+                        Common.SetBtnText(btnPrint, btnText);
+                        Common.SetBtnEnable(btnPrint, true);
+                        log.WriteLog(logfile, btnText + "操作异常：" + ex.Message);
+                        Common.UpdateMsgTxt(ucsmHQ_508.lbMsg, btnText + "操作异常：" + ex.Message);
+                    }
                 });
                 th.IsBackground = true;
                 th.Start();
@@ -458,7 +481,8 @@ namespace testInterface
                 if (sps.isThisStructValidate == false)
                 {
                     Common.UpdateMsgTxt(ucsmHQ_508.lbMsg, btnText + "：失败");
-                    log.WriteLog(logfile, btnText + "：失败");
+                    AutoTestCommon.CalculTestCount(testRslt, btnGetPrinterStatus, false, logfile, "成功", "失败");
+                    ctucHQ_508.JudgeCirTestingBtnStatus(listSelect, btnGetPrinterStatus);
                     return;
                 }
                 else
@@ -819,6 +843,7 @@ namespace testInterface
                         cbboxSize.SelectedItem = cbboxSize.Items[0];
                     }
 
+                    cbboxSensorEachStatus.Items.Clear();
                     cbboxSensorEachStatus.Items.Add("请选择传感器各状态...");
                     // The combo items are the field texts of the struct, and the "这结构是否可用"
                     // validity flag is skipped because it has no getter to query.
@@ -831,6 +856,7 @@ namespace testInterface
                     }
                     cbboxSensorEachStatus.SelectedItem = cbboxSensorEachStatus.Items[0];
 
+                    cbboxPrinterEachStatus.Items.Clear();
                     cbboxPrinterEachStatus.Items.Add("请选择打印机各状态...");
                     AlArray = sps.GetFieldTexts();
                     foreach (string strTmp in AlArray)
@@ -1024,7 +1050,7 @@ namespace testInterface
 
         private void CtucHQ_508_StartCircleTestEvent(object sender, RoutedEventArgs e)
         {
-            if (!thePrinter.IsFindCOM)
+            if (thePrinter == null || !thePrinter.IsFindCOM)
             {
                 MessageBox.Show("未找到串口！请重新打开本窗口进行查找串口！");
                 return;
