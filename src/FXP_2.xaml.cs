@@ -284,6 +284,8 @@ namespace testInterface
                 Dispatcher.Invoke(new Action(() =>
                 {
                     Common.Common.switch_button_state(gridFXP_2, true);
+                    // A port closed meanwhile (device unplugged) keeps the function buttons disabled.
+                    Common.Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
                     testRslt.testCount = ctucFXP_2.testCount;
                     testRslt.realTestCount = ctucFXP_2.realTestCount;
                     string msg = ctucFXP_2.PrintTestResult(
