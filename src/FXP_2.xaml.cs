@@ -340,6 +340,10 @@ namespace testInterface
                 else
                     Common.Common.FlushMemory();
             }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             HwndSource hs = PresentationSource.FromVisual(this) as HwndSource;
             // RemoveHook matches the delegate by target and method, so the new delegate here still
             // removes the one added in Window_Loaded.

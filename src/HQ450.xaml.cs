@@ -341,6 +341,10 @@ namespace testInterface
                 }
             }
 
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             // isQuit is set before the hook is removed so the polling loop ends on every close
             // path that reaches here.
             isQuit = true;

@@ -1095,6 +1095,10 @@ namespace testInterface
                 }//取消关闭
                 Common.FlushMemory();
             }//同时释放内存
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             // isQuit is set on every path through this handler, so a polling loop that is still
             // running in CheckPrintState stops when the window closes.
             isQuit = true;
