@@ -130,9 +130,9 @@ namespace testInterface
                 cbboxTestInterval.IsEnabled = false;
                 chbSelectAll.IsEnabled = false;
                 chbCirTest.IsEnabled = false;
-                // Reset before the thread starts, so a stop request made before the first round
-                // begins does not wait on a stale flag.
-                isRunning = false;
+                // Set before the thread starts, so a stop request made before the first round
+                // begins waits until the worker has seen isStop and cleared the flag.
+                isRunning = true;
                 isStop = false;
                 isCircleTesting = true;
                 startTime = DateTime.Now;
@@ -190,8 +190,9 @@ namespace testInterface
                 realTestCount++;
                 JuDingPrinter.Common.Common.SetBtnText(btnStartTest, "测试中(做" + realTestCount.ToString() + ",剩" + testCount.ToString() + ")");
                 
-                // Set before each round so StopCircleTest's watcher keeps waiting while a round is
-                // in progress. It is cleared only after the loop exits.
+                // Set before each round (StartCircleTest already set it for the run) so
+                // StopCircleTest's watcher keeps waiting while a round is in progress. It is
+                // cleared only after the loop exits.
                 isRunning = true;
                 //进行实际功能测试
                 if (DoRealWorkEvent != null) {

@@ -989,11 +989,11 @@ namespace testInterface
             [Description("关加热器测试次数")]
             public int  Close_HeaterCount { get; set; }
             [Description("关加热器测试成功次数")]
-            public int  Close__HeaterSuccessCount { get; set; }
+            public int  Close_HeaterSuccessCount { get; set; }
             [Description("关加热器测试失败次数")]
-            public int  Close__HeaterFailCount { get; set; }
+            public int  Close_HeaterFailCount { get; set; }
             [Description("关加热器测试耗时")]
-            public int  Close__HeaterCostTime { get; set; }
+            public int  Close_HeaterCostTime { get; set; }
 
             [Description("开蜂鸣器测试次数")]
             public int  Open_Alarm_Count { get; set; }
@@ -1156,7 +1156,7 @@ namespace testInterface
                         // The port name follows the fixed header of three uints (12 bytes) as a
                         // null-terminated Unicode string, so the pointer is advanced past that
                         // header before reading it.
-                        IntPtr pDevPort = (IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed)));
+                        IntPtr pDevPort = (IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed)));
                         string strdevicename = Marshal.PtrToStringUni(pDevPort);
 
                         // When a board was found, a running circle test is stopped first. The port
@@ -1182,7 +1182,7 @@ namespace testInterface
                             // The instance is dropped so that the next OpenCOM creates a fresh one
                             // through CreateInstance.
                             comInstance = null;
-                            arrFuncs.Clear();
+                            arrFuncs = new ArrayList();
                         }
                         else
                         {
@@ -1890,7 +1890,9 @@ namespace testInterface
 
                 // Waits on a separate thread until the runner reports it is idle. Only then are
                 // the counts read and the report shown, so the last round is included. The report
-                // itself is built on the UI thread.
+                // itself is built on the UI thread, from the caption list of this run even if a
+                // device removal has meanwhile replaced arrFuncs.
+                ArrayList funcs = arrFuncs;
                 Thread thread = new Thread(() =>
                 {
                     while (ctucNewBoard.isRunning)
@@ -1905,7 +1907,7 @@ namespace testInterface
                         ctucNewBoard.btnStopTest.IsEnabled = false;
                         testRslt.testCount = ctucNewBoard.testCount;
                         testRslt.realTestCount = ctucNewBoard.realTestCount;
-                        string msg = ctucNewBoard.PrintTestResult(JuDingPrinter.Common.ReflectCommon.GetClassProperties<TestRsltClass>(testRslt), arrFuncs);  
+                        string msg = ctucNewBoard.PrintTestResult(JuDingPrinter.Common.ReflectCommon.GetClassProperties<TestRsltClass>(testRslt), funcs);  
                         
                         JuDingPrinter.log.WriteLog(logFileName, msg);
                         ctucNewBoard.btnStopTest.IsEnabled = false;
@@ -2164,9 +2166,11 @@ namespace testInterface
                     Common.Common.switch_button_state(gbFunc, false);
                     ucbcocNewBoard.btnSwitchCOM.IsEnabled = true;
 
+                    this.title = "";
                     UpdateWindowTitle(this.title);
                     ClearBtns();
 
+                    arrFuncs.Clear();
                     comInstance = null;
                 }
             }
@@ -2180,6 +2184,7 @@ namespace testInterface
         private void ClearBtns()
         {
             this.gridBtns.Children.Clear();
+            listSelect.Clear();
             this.totalBtnWidth = 0;
             this.totalBtnHeight = 10;
         }
@@ -2245,7 +2250,10 @@ namespace testInterface
                         ucbcocNewBoard.btnSwitchCOM.Content = "打开串口";
                     }));
 
-                    System.Windows.MessageBox.Show(comInstance.msg);
+                    if (comInstance != null)
+                    {
+                        System.Windows.MessageBox.Show(comInstance.msg);
+                    }
                 }
             }
             catch (Exception ex)

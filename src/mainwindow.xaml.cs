@@ -605,18 +605,17 @@ namespace testInterface
                 {
                     retVal = jdp.SendCmd(cmds[i]);
                     list = retVal.Data;
-                    // A reply with no Data adds nothing to the report at all, not even its Message
-                    // or Result.
+                    // Each reply's line holds only its own items; a reply with no Data still
+                    // adds its Message and Result.
+                    items = "";
                     if (list != null)
                     {
                         foreach (Item item in list)
                         {
-                            // items is never reset, so each reply's text also carries every
-                            // earlier reply's items.
                             items += " Name = " + item.Name + ", No = " + item.No + ", State = " + item.State.ToString() + ", Value = " + item.Value;
                         }
-                        str += "消息：" + retVal.Message + "\r\n数据：" + items + "\r\n结果：" + retVal.Result.ToString() + "\r\n";
                     }
+                    str += "消息：" + retVal.Message + "\r\n数据：" + items + "\r\n结果：" + retVal.Result.ToString() + "\r\n";
                 }
 
                 MessageBox.Show(str);
@@ -674,8 +673,8 @@ namespace testInterface
                 {
                     try
                     {
-                        // th is a captured variable that the loop reassigns. The body reads th at
-                        // run time, so it may log or abort a newer thread than itself.
+                        // The body names its own thread through Thread.CurrentThread, not through
+                        // th, which the loop reassigns to newer threads.
                         th = new Thread(new ThreadStart((() =>
                         {
                             try
@@ -689,19 +688,19 @@ namespace testInterface
 
                                     // The log shows findCOMCmdArray[0], but the bytes actually
                                     // sent are ctlAllExportLedCmdArray[0].
-                                    JuDingPrinter.log.WriteLog(path, "线程:" + th.ManagedThreadId.ToString() + "  =>发送 " + Common.ByteToHexString(findCOMCmdArray[0]));
+                                    JuDingPrinter.log.WriteLog(path, "线程:" + Thread.CurrentThread.ManagedThreadId.ToString() + "  =>发送 " + Common.ByteToHexString(findCOMCmdArray[0]));
                                     // All threads share recvbuf1, so each reply overwrites the
                                     // last. The wait is 200.
                                     theCom.SendCommand(ctlAllExportLedCmdArray[0], ref recvbuf1, 200);
-                                    JuDingPrinter.log.WriteLog(path, "线程:" + th.ManagedThreadId.ToString() + "  =>接收 " + Common.ByteToHexString(recvbuf1));
+                                    JuDingPrinter.log.WriteLog(path, "线程:" + Thread.CurrentThread.ManagedThreadId.ToString() + "  =>接收 " + Common.ByteToHexString(recvbuf1));
 
-                                    th.Abort();
+                                    Thread.CurrentThread.Abort();
 
                                 }
                             }
                             catch (System.Threading.ThreadAbortException te)
                             {
-                                JuDingPrinter.log.WriteLog(path, "线程:" + th.ManagedThreadId.ToString() + " 结束异常：" + te.Message);
+                                JuDingPrinter.log.WriteLog(path, "线程:" + Thread.CurrentThread.ManagedThreadId.ToString() + " 结束异常：" + te.Message);
                             }
                             catch (Exception ee)
                             {
