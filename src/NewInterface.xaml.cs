@@ -1993,6 +1993,10 @@ namespace testInterface
                     JuDingPrinter.Common.Common.FlushMemory();                    
                 }
 
+                if (comInstance != null)
+                {
+                    comInstance.CloseCOM();
+                }
                 (PresentationSource.FromVisual(window1) as System.Windows.Interop.HwndSource).RemoveHook(new System.Windows.Interop.HwndSourceHook(this.WndProc));
             }
             catch (Exception ex)
