@@ -105,7 +105,7 @@ namespace testInterface
                             }
 
                             //将lParam+DEV_BROADCAST_PORT_Fixed 就能得到设备名  
-                            string sPortNmae = System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                            string sPortNmae = System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                             // Removals of other serial ports are ignored. Only the port this
                             // window opened triggers the close path.
                             if (sPortNmae != thePrinter.UsingCOM)
@@ -225,7 +225,7 @@ namespace testInterface
             // From here on, each unit's results go to a log file named after its barcode, with the
             // board version in the name. For example, barcode "A1" on a 1.1 board gives
             // "SDP_7A_1_1_条码A1检测日志.log".
-            if (thePrinter.IsVerson_1_0)
+            if (thePrinter != null && thePrinter.IsVerson_1_0)
             {
                 logFileName = "SDP_7A_1_0_条码" + strBarCode + "检测日志.log";
             }
@@ -293,7 +293,11 @@ namespace testInterface
                     testRslt.realTestCount = ctucSDP_7A_1_1.realTestCount;
                     string strTestRslt = ctucSDP_7A_1_1.PrintTestResult(ReflectCommon.GetClassProperties<TestResult>(testRslt));
                     log.WriteLog(logFileName, strTestRslt);
-                    SetBtnEnable(true);
+                    // The buttons are enabled again only while the port is still open.
+                    if (thePrinter.IsFindCOM)
+                    {
+                        SetBtnEnable(true);
+                    }
                     MessageBox.Show(strTestRslt);
                 }), null);
             }));
@@ -363,6 +367,11 @@ namespace testInterface
                 {
                     Common.FlushMemory();
                 }
+            }
+            // The port is released, so a panel opened after this one can open it again.
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
 
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
@@ -666,6 +675,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnIsSomeStandFront, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, strName + "操作异常：" + ex.Message);
             }
 
@@ -681,6 +691,7 @@ namespace testInterface
             string strName = string.Empty;
             try
             {
+                strName = AutoTestCommon.RemoveLastChar(Common.GetBtnText(btnResetSystem), "√");
                 if (ctucSDP_7A_1_1.SwitchBtn(listSelect, btnResetSystem))
                 {
                     return;
@@ -696,6 +707,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnResetSystem, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, strName + "操作异常：" + ex.Message);
             }
 
@@ -765,6 +777,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btn, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
@@ -979,6 +992,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnSwitchLGPLight, false, logFileName, "", "异常：" + ex.Message);
                 MessageBox.Show(btnText + "操作异常：" + ex.Message);
             }
 
@@ -1041,6 +1055,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnSwitchAlarm, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
@@ -1072,6 +1087,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnIsAlarmIng, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
@@ -1103,6 +1119,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnGet7280WastedInkStatus, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }

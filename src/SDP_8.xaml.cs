@@ -133,7 +133,7 @@ namespace testInterface
                             return IntPtr.Zero;
                         }
                         //拔出设备的BSTR类型端口名称
-                        string PortName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        string PortName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         //拔除的端口不是打印机使用的端口
                         if (PortName != thePrinter.UsingInkCOM && PortName != thePrinter.UsingPaperCOM)
                         {
@@ -371,7 +371,11 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     //重新启用页面控制
-                    Common.Common.switch_button_state(gridSDP_8, true);
+                    // Only while a port is still open; a removed device has closed them meanwhile.
+                    if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM)
+                    {
+                        Common.Common.switch_button_state(gridSDP_8, true);
+                    }
 
                     testRslt.testCount = ctucSDP_8.testCount;
                     testRslt.realTestCount = ctucSDP_8.realTestCount;
@@ -435,6 +439,11 @@ namespace testInterface
                 }
 
                 Common.Common.FlushMemory();
+            }
+            // The ports are released, so a panel opened after this one can open them again.
+            if (thePrinter != null)
+            {
+                thePrinter.ComTerminated();
             }
 
             // The hook is removed even when the close is confirmed without a prompt, so no device
@@ -640,13 +649,14 @@ namespace testInterface
                 thePrinter.Get_Remain_Ink(ref dict, ref msg);
 
                 // dict["0"] being false means waste ink is full; a missing "0" key throws and
-                // lands in the catch without counting a failure.
+                // lands in the catch, which counts a failure.
                 string strRslt = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnWastedInk, !dict["0"], logFileName, "满", "未满");
                 Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, strRslt);
                 ctucSDP_8.JudgeCirTestingBtnStatus(listSelect, btnWastedInk);
             }
             catch (Exception err)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnWastedInk, false, logFileName, "", "异常：" + err.Message);
                 string preText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnWastedInk), "√");
                 Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText + "操作异常：" + err.Message);
             }
@@ -672,6 +682,7 @@ namespace testInterface
             }
             catch (Exception err)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnResetInkSystem, false, logFileName, "", "异常：" + err.Message);
                 string preText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnResetInkSystem), "√");
                 Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText + "操作异常：" + err.Message);
             }
@@ -743,6 +754,7 @@ namespace testInterface
             }
             catch (Exception err)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnResetPaperSystem, false, logFileName, "", "异常：" + err.Message);
                 string preText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnResetPaperSystem), "√");
                 Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText + "操作异常：" + err.Message);
             }
@@ -808,6 +820,7 @@ namespace testInterface
             }
             catch (Exception err)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btn, false, logFileName, "", "异常：" + err.Message);
                 Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText + "操作异常：" + err.Message);
             }
         }

@@ -452,7 +452,7 @@ namespace testInterface
                        // The port name is a UTF-16 string that sits right after the fixed part of
                        // the port broadcast record, so the pointer is moved past three uint fields
                        // (12 bytes) before reading it.
-                       string port = Marshal.PtrToStringUni((IntPtr)((int)lParam + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                       string port = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
 
                        // Removals of other serial ports are ignored; only the ink or paper port in
                        // use closes the printer.
@@ -601,7 +601,7 @@ namespace testInterface
                 ucbcocSDP_8B.btnStartWork.IsEnabled = true;
                 // The log name carries the model variant and the barcode, e.g. version 2.0 and
                 // barcode "A12" give "SDP_8B_2_条码A12检测日志.log", so each unit gets its own log.
-                logFileName = (thePrinter.IsVerson_2_0 == true ? "SDP_8B_2" : "SDP_8B") + "_条码" + strBarCode + "检测日志.log";
+                logFileName = (thePrinter != null && thePrinter.IsVerson_2_0 == true ? "SDP_8B_2" : "SDP_8B") + "_条码" + strBarCode + "检测日志.log";
             }
         }
         #endregion
@@ -652,8 +652,6 @@ namespace testInterface
                     foreach (Button b in bb)
                     {
                         AutoTestCommon.UnSelectBtn(b);
-                        // When "select all" was on, listSelect is the same list object as
-                        // listAllBtns, so this removal shortens listAllBtns too.
                         this.listSelect.Remove(b);
                     }
                     Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, "未能找到墨水串口，不进行墨水相关接口测试！！！" + "\r\n");
@@ -719,7 +717,12 @@ namespace testInterface
                     (
                         delegate()
                         {
-                            Common.switch_button_state(gridSDP_8B, true);
+                            // The window is enabled again only while a port is still open; a
+                            // removed device has closed them and disabled the tests meanwhile.
+                            if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM)
+                            {
+                                Common.switch_button_state(gridSDP_8B, true);
+                            }
 
                             // The planned and actual round counts are copied from the loop control
                             // just before printing.
@@ -768,7 +771,8 @@ namespace testInterface
             // Counters start at zero for each loop, so the summary covers this run only.
             testRslt = new TestResult();
 
-            // The whole window is disabled during the loop and enabled again by the stop handler.
+            // The whole window is disabled during the loop and enabled again by the stop handler
+            // while a port is open.
             Common.switch_button_state(gridSDP_8B, false);
             ctucSDP_8B.StartCircleTest();
         }
@@ -785,9 +789,8 @@ namespace testInterface
             // The prompt is skipped when closing was requested by the message handled in WndProc.
             if (this.closeSelf)
             {
-                // The prompt names the variant found, so it reads thePrinter and expects it to be
-                // set by this time.
-                MessageBoxResult result = MessageBox.Show("确定要关闭" + (thePrinter.IsVerson_2_0 == true ? "SDP_8B_2" : "SDP_8B") + "测试工具?", "提示", MessageBoxButton.YesNo);
+                // The prompt names the variant found; without a printer object it names SDP_8B.
+                MessageBoxResult result = MessageBox.Show("确定要关闭" + (thePrinter != null && thePrinter.IsVerson_2_0 == true ? "SDP_8B_2" : "SDP_8B") + "测试工具?", "提示", MessageBoxButton.YesNo);
                 if (result == MessageBoxResult.No)
                 {
                     // Answering No cancels the close and keeps the hook in place.
@@ -796,6 +799,11 @@ namespace testInterface
                 }
 
                 Common.FlushMemory();
+            }
+            // The ports are released, so a panel opened after this one can open them again.
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
 
             (PresentationSource.FromVisual(this) as System.Windows.Interop.HwndSource).RemoveHook(WndProc);
@@ -1267,7 +1275,7 @@ namespace testInterface
                 }
 
                 // The counters for this button in testRslt are handled by CalculTestCount, which
-                // also builds the text shown; this method does not touch them itself.
+                // also builds the text shown.
                 string msg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnWastedInk, thePrinter.IsWasteInkFull().TheBool, logFileName,"满", "未满");
 
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, msg + "\r\n");
@@ -1276,8 +1284,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
-                // Here the catch only shows the error; it writes no log line and changes no
-                // counter of testRslt.
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnWastedInk, false, logFileName, "", "异常：" + ex.Message);
                 string btnTxt = Common.RemoveLastChar(Common.GetBtnText(btnWastedInk), "√");
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
@@ -1307,6 +1314,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnAddInkFault, false, logFileName, "", "异常：" + ex.Message);
                 string btnTxt = Common.RemoveLastChar(Common.GetBtnText(btnAddInkFault), "√");
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
@@ -1337,6 +1345,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnResetInkSystem, false, logFileName, "", "异常：" + ex.Message);
                 string btnTxt = Common.RemoveLastChar(Common.GetBtnText(btnResetInkSystem), "√");
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
@@ -1573,6 +1582,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnIsSomeStandFront, false, logFileName, "", "异常：" + ex.Message);
                 string btnTxt = Common.RemoveLastChar(Common.GetBtnText(btnIsSomeStandFront), "√");
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
@@ -1602,6 +1612,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnResetPaperSystem, false, logFileName, "", "异常：" + ex.Message);
                 string btnTxt = Common.RemoveLastChar(Common.GetBtnText(btnResetPaperSystem), "√");
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
@@ -1677,6 +1688,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btn, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
@@ -1815,6 +1827,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnSwitchLight, false, logFileName, "", "异常：" + ex.Message);
                 string btnTxt = Common.RemoveLastChar(Common.GetBtnText(btnSwitchLight), "√");
                 Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
@@ -1919,9 +1932,8 @@ namespace testInterface
 
             if (AutoTestCommon.GetCheckBoxValue(ctucSDP_8B.chbSelectAll))
             {
-                // This is the same list object, not a copy, so changes to listSelect also change
-                // listAllBtns.
-                listSelect = listAllBtns;
+                // A copy, so taking buttons out of the selection leaves listAllBtns whole.
+                listSelect = new List<Button>(listAllBtns);
             }
             else
             {

@@ -73,7 +73,7 @@ namespace testInterface
                         // starts 12 bytes past lParam (3 × 4 bytes), which is what Marshal.SizeOf
                         // of DEV_BROADCAST_PORT_Fixed yields.
                         string com = Marshal.PtrToStringUni(
-                            (IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                            (IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         // Unplugging any other serial device, such as a second USB adapter, must
                         // not close the port this window uses.
                         if (com!=thePrinter.UsingCOM)
@@ -538,7 +538,11 @@ namespace testInterface
                 // produced through the Dispatcher.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    Common.switch_button_state(listAllBtns, true);
+                    // The tests are enabled again only while the port is still open.
+                    if (thePrinter.IsFindCOM)
+                    {
+                        Common.switch_button_state(listAllBtns, true);
+                    }
                     testRslt.testCount = ctucSDP_8B_2.testCount;
                     testRslt.realTestCount = ctucSDP_8B_2.realTestCount;
 
@@ -591,6 +595,11 @@ namespace testInterface
                 // WM_CLOSE_CHILD.
                 Common.FlushMemory();
             }
+            // The port is released, so a panel opened after this one can open it again.
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             //去掉窗体事件监听
             _HwndSource source = (_HwndSource)_HwndSource.FromVisual(this);
             // Removing the hook stops device-change messages from reaching this window's controls
@@ -621,6 +630,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, (Button)sender, false, logFileName, "", "异常：" + ex.Message);
                 MessageBox.Show(ex.ToString());
             }
         }
@@ -673,6 +683,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnInit, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_8B_2.lbMsg, funName + "操作异常：" + ex.Message);
             }
         }
@@ -842,12 +853,11 @@ namespace testInterface
                     return;
                 }
                 
-                // GetPaperCount is incremented only after GetPaperInfo returns. An exception from
-                // this call raises only the fail count.
+                // The attempt is counted before the device call, as in btnInk_Click. A thrown query
+                // therefore shows up in both GetPaperCount and GetPaperFailCount.
+                testRslt.GetPaperCount++;
                 List<JuDingPrinter.Interface.PaperBoxInfo> listPapers = thePrinter.GetPaperInfo();
                 string rslt = "查询纸张测试：\r\n";
-
-                testRslt.GetPaperCount++;
 
                 for (int i = 0; i < listPapers.Count; i++)
                 {
@@ -991,6 +1001,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btn, false, logFileName, "", "异常：" + ex.Message);
                 Common.UpdateMsgTxt(ucsmSDP_8B_2.lbMsg, funName + "操作异常：" + ex.Message);
             }
         }

@@ -107,9 +107,9 @@ namespace testInterface
                         }
                         // The port name string follows the fixed three-uint header of the port
                         // broadcast record, so its address is lParam plus the size of
-                        // DEV_BROADCAST_PORT_Fixed (12 bytes). lParam is narrowed with ToInt32, so
-                        // this offset arithmetic assumes the pointer fits in 32 bits.
-                        String PortName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        // DEV_BROADCAST_PORT_Fixed (12 bytes). lParam is widened with ToInt64, so
+                        // the offset arithmetic keeps the whole pointer.
+                        String PortName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         // If current COM PORT 
                         if (PortName != thePrinter.UsingCOM)
                         {
@@ -254,6 +254,12 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     JuDingPrinter.Common.Common.switch_button_state(gridSDP_7A_1_0, true);
+                    // With the port closed (a removed device, or a loop started after closing it)
+                    // the function buttons stay off, as the close itself left them.
+                    if (ucbcocSDP_7A_1_0.btnSwitchCOM.Content.ToString().StartsWith("打开"))
+                    {
+                        JuDingPrinter.Common.Common.switch_button_state(gridFunc, false);
+                    }
                     testRslt.testCount = ctucSDP_7A_1_0.testCount;
                     testRslt.realTestCount = ctucSDP_7A_1_0.realTestCount;
                     var rslt = ctucSDP_7A_1_0.PrintTestResult(JuDingPrinter.Common.ReflectCommon.GetClassProperties(testRslt));
@@ -302,6 +308,11 @@ namespace testInterface
                     return;
                 }
                 Common.Common.FlushMemory();
+            }
+            // The port is released, so a panel opened after this one can open it again.
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
             }
             // The hook is removed after the prompt. A cancelled close returns before this point,
             // so the hook stays in place while the window stays open.
@@ -475,14 +486,14 @@ namespace testInterface
                     return;
                 }
                 // The probe result is read before CalculTestCount is called. A throw from the
-                // probe skips the counting, so it shows only in the message box and not in the
-                // totals.
+                // probe is counted as a failure in the catch.
                 var rslt = AutoTestCommon.CalculTestCount(testRslt, btnIsSomeStandFront, thePrinter.IsSomeoneStandFront().TheBool, logFileName, "有人", "无人");
                 Common.Common.UpdateMsgTxt(ucsmSDP_7A_1_0.lbMsg, rslt + "\r\n");
                 ctucSDP_7A_1_0.JudgeCirTestingBtnStatus(listSelect, btnIsSomeStandFront);
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnIsSomeStandFront, false, logFileName, "", "异常：" + ex.Message);
                 Common.Common.UpdateMsgTxt(ucsmSDP_7A_1_0.lbMsg, "红外检测异常：" + ex.Message);
             }
         }
@@ -503,6 +514,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnResetSystem, false, logFileName, "", "异常：" + ex.Message);
                 Common.Common.UpdateMsgTxt(ucsmSDP_7A_1_0.lbMsg, "系统复位异常：" + ex.Message);
             }
         }
@@ -546,6 +558,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnSwitch7280_1Light, false, logFileName, "", "异常：" + ex.Message);
                 Common.Common.UpdateMsgTxt(ucsmSDP_7A_1_0.lbMsg, "操作7280(1)灯异常：" + ex.Message);
             }
         }
@@ -565,6 +578,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnSwitch7280_2Light, false, logFileName, "", "异常：" + ex.Message);
                 Common.Common.UpdateMsgTxt(ucsmSDP_7A_1_0.lbMsg, "操作7280(2)灯异常：" + ex.Message);
             }
         }

@@ -122,7 +122,7 @@ namespace testInterface
                         // The port name is read as a Unicode string that starts right after the
                         // fixed three-uint header of the port broadcast structure, so it only
                         // works while DEV_BROADCAST_PORT_Fixed keeps exactly those three fields.
-                        string output = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        string output = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         // A removed port that is neither the ink port nor the paper port in use is
                         // ignored, so unplugging unrelated serial devices leaves the session
                         // alone.
@@ -340,7 +340,8 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     //激活用户操作界面
-                    Common.Common.switch_button_state(this.gridSDP_8_new, true);
+                    // Only while a port is still open; a removed device has closed them meanwhile.
+                    if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM) Common.Common.switch_button_state(this.gridSDP_8_new, true);
 
                     // Round counts are copied from the test control at stop time, so the summary
                     // holds both planned and actually run rounds.
@@ -407,6 +408,8 @@ namespace testInterface
                     Common.Common.FlushMemory();//清除内存
                 }
             }
+            // The ports are released, so a panel opened after this one can open them again.
+            if (thePrinter != null) thePrinter.CloseCOM();
 
             //解开监听
             ((HwndSource)PresentationSource.FromVisual(this)).RemoveHook(new HwndSourceHook(WndProc));
@@ -580,6 +583,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnWastedInk, false, logFileName, "", $"异常：{ex.Message}");
                 string btnContent = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnWastedInk), "√");
                 Common.Common.UpdateMsgTxt(this.ucsmSDP_8_new.lbMsg, $"{btnContent}操作异常：{ex.Message}");
             }
@@ -600,6 +604,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnResetInkSystem, false, logFileName, "", $"异常：{ex.Message}");
                 string btnContent = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnResetInkSystem), "√");
                 Common.Common.UpdateMsgTxt(this.ucsmSDP_8_new.lbMsg, $"{btnContent}操作异常：{ex.Message}");
             }
@@ -653,6 +658,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btnResetPaperSystem, false, logFileName, "", $"异常：{ex.Message}");
                 string btnContent = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnResetPaperSystem), "√");
                 Common.Common.UpdateMsgTxt(this.ucsmSDP_8_new.lbMsg, $"{btnContent}操作异常：{ex.Message}");
             }
@@ -717,6 +723,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
+                AutoTestCommon.CalculTestCount(testRslt, btn, false, logFileName, "", $"异常：{ex.Message}");
                 Common.Common.UpdateMsgTxt(this.ucsmSDP_8_new.lbMsg, $"{btnContent}操作异常：{ex.Message}");
             }
         }
