@@ -293,11 +293,9 @@ namespace testInterface
                     testRslt.realTestCount = ctucSDP_7A_1_1.realTestCount;
                     string strTestRslt = ctucSDP_7A_1_1.PrintTestResult(ReflectCommon.GetClassProperties<TestResult>(testRslt));
                     log.WriteLog(logFileName, strTestRslt);
-                    // The buttons are enabled again only while the port is still open.
-                    if (thePrinter.IsFindCOM)
-                    {
-                        SetBtnEnable(true);
-                    }
+                    SetBtnEnable(true);
+                    // A port closed meanwhile (device unplugged) keeps the function buttons disabled.
+                    Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
                     MessageBox.Show(strTestRslt);
                 }), null);
             }));

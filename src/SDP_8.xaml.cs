@@ -371,11 +371,9 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     //重新启用页面控制
-                    // Only while a port is still open; a removed device has closed them meanwhile.
-                    if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM)
-                    {
-                        Common.Common.switch_button_state(gridSDP_8, true);
-                    }
+                    Common.Common.switch_button_state(gridSDP_8, true);
+                    // A port closed meanwhile (device unplugged) keeps the function buttons disabled.
+                    Common.Common.switch_button_state(gbFunc, thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM);
 
                     testRslt.testCount = ctucSDP_8.testCount;
                     testRslt.realTestCount = ctucSDP_8.realTestCount;

@@ -717,12 +717,10 @@ namespace testInterface
                     (
                         delegate()
                         {
-                            // The window is enabled again only while a port is still open; a
-                            // removed device has closed them and disabled the tests meanwhile.
-                            if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM)
-                            {
-                                Common.switch_button_state(gridSDP_8B, true);
-                            }
+                            Common.switch_button_state(gridSDP_8B, true);
+                            // A port closed meanwhile (device unplugged) keeps the function
+                            // buttons disabled.
+                            Common.switch_button_state(gbFunc, thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM);
 
                             // The planned and actual round counts are copied from the loop control
                             // just before printing.
@@ -771,8 +769,7 @@ namespace testInterface
             // Counters start at zero for each loop, so the summary covers this run only.
             testRslt = new TestResult();
 
-            // The whole window is disabled during the loop and enabled again by the stop handler
-            // while a port is open.
+            // The whole window is disabled during the loop and enabled again by the stop handler.
             Common.switch_button_state(gridSDP_8B, false);
             ctucSDP_8B.StartCircleTest();
         }

@@ -340,8 +340,9 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     //激活用户操作界面
-                    // Only while a port is still open; a removed device has closed them meanwhile.
-                    if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM) Common.Common.switch_button_state(this.gridSDP_8_new, true);
+                    Common.Common.switch_button_state(this.gridSDP_8_new, true);
+                    // A port closed meanwhile (device unplugged) keeps the function buttons disabled.
+                    Common.Common.switch_button_state(gbFunc, thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM);
 
                     // Round counts are copied from the test control at stop time, so the summary
                     // holds both planned and actually run rounds.
