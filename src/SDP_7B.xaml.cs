@@ -170,6 +170,8 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     Common.switch_button_state(gridSDP_7B, true);
+                    // A port closed meanwhile (device unplugged) keeps the function buttons disabled.
+                    Common.switch_button_state(gbFunc, thePrinter.IsFindCOM);
                     // The round counts are copied from the loop control just before the results
                     // are printed, so they match the rounds actually run.
                     testRslt.testCount = ctucSDP_7B.testCount;
@@ -228,6 +230,10 @@ namespace testInterface
                 Common.FlushMemory();
             }
 
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             // The hook added in Window_Loaded is removed on every close, including a close with no
             // prompt, so WndProc is not called on a closing window.
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
