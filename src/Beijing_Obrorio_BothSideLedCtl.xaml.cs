@@ -286,6 +286,8 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     Common.switch_button_state(this.gridBeijing_Obrorio_BothSideLedCtl, true);//允许操作
+                    // A port closed during the cycle (device unplugged) keeps its light buttons off.
+                    Common.switch_button_state(this.gpboxBothsideLedControlBoard, (bool)this.thePrinter.IsFindCOM);
                     this.ucbcocBothSideLedCtl.btnSwitchCOM.IsEnabled = true;
                     this.ctucBothsideLedCtlBoard.btnStopTest.IsEnabled = false;
                     // The planned and real round counts live in the cycle control and are copied
@@ -306,8 +308,8 @@ namespace testInterface
         private void CtucBothsideLedCtlBoard_StartCircleTestEvent(object sender, RoutedEventArgs e)
         {
             // Nothing is sent unless a port was found; a click before Init has created thePrinter
-            // would throw here.
-            if ((bool)!this.thePrinter.IsFindCOM)
+            // gets the same message.
+            if (this.thePrinter == null || (bool)!this.thePrinter.IsFindCOM)
             {
                 MessageBox.Show("未找到串口！请重新打开本窗口进行查找串口！");
                 return;

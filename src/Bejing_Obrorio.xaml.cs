@@ -106,9 +106,9 @@ namespace testInterface
                         // three-uint header, so its offset is the header size: 3 × 4 = 12 bytes.
                         int LengthOffsetComport = Marshal.SizeOf((DEV_BROADCAST_PORT_Fixed)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_PORT_Fixed)));
                         string ComName;
-                        // Casting the pointer to int keeps only 32 bits, so this address
-                        // arithmetic holds only in a 32-bit process.
-                        ComName = Marshal.PtrToStringUni((IntPtr)((int)lParam + LengthOffsetComport));
+                        // The pointer is widened to 64 bits, so this address arithmetic holds in a
+                        // 32-bit or a 64-bit process.
+                        ComName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + LengthOffsetComport));
 
                         // A removal of some other COM port leaves the open port and the UI
                         // untouched.
@@ -405,6 +405,8 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     Common.switch_button_state(gridBejing_Obrorio, true);//恢复按钮
+                    // A port closed during the test (device unplugged) keeps its commands off.
+                    Common.switch_button_state(gridNorvaTraBoard, thePrinter.IsFindCOM);
                     ctucMainCtlBoard.btnStopTest.IsEnabled = false;
 
                     // The planned and actual round counts are copied from the control just before

@@ -112,7 +112,7 @@ namespace testInterface
                         // lParam. For example, a 12-byte head is followed by a name such as
                         // "COM3".
                         int bufSize = Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed));
-                        string name = Marshal.PtrToStringUni(new IntPtr(lParam.ToInt32() + bufSize));
+                        string name = Marshal.PtrToStringUni(new IntPtr(lParam.ToInt64() + bufSize));
                         // Unplugging a different serial port leaves the port in use open.
                         if (name != thePrinter.UsingCOM)
                         {
@@ -622,6 +622,8 @@ namespace testInterface
                     this.Dispatcher.Invoke(new Action(() =>
                         {
                             intefaceCommon.Common.switch_button_state(gridBejing_Obrorio_Independ, true);
+                            // A port closed during the test (device unplugged) keeps its commands off.
+                            intefaceCommon.Common.switch_button_state(gbboxBeijingXie_Independ, thePrinter.IsFindCOM);
                             ctucMainCtlBoard.btnStopTest.IsEnabled = false;
 
                             //==测试结果输出
@@ -794,9 +796,9 @@ namespace testInterface
             }
             if (AutoTestCommon.GetCheckBoxValue(ctucMainCtlBoard.chbSelectAll))
             {
-                // The selection then refers to the same list object as listAllBtns, so changes to
-                // one appear in the other.
-                listSelect = listAllBtns;
+                // The selection is a copy, so unselecting or toggling a button leaves listAllBtns
+                // whole.
+                listSelect = new List<Button>(listAllBtns);
             }
             else
             {

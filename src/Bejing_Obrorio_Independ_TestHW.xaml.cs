@@ -334,7 +334,7 @@ namespace testInterface
                         }
                         // The port name is a UTF-16 string that starts right after the three fixed
                         // uint fields of the port broadcast structure.
-                        string deviceName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt32() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        string deviceName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         if (deviceName != thePrinter_Independ.UsingCOM)
                         {
                             return IntPtr.Zero;
@@ -508,6 +508,8 @@ namespace testInterface
                              () =>
                              {
                                  Common.Common.switch_button_state(this.gridBejing_Obrorio_Independ, true);
+                                 // A port closed during the test (device unplugged) keeps its commands off.
+                                 Common.Common.switch_button_state(this.gbboxNorvaTra_Independ, this.thePrinter_Independ.IsFindCOM);
                                  ctucMainCtlBoard.btnStopTest.IsEnabled = false;
                                  testMainCtlBoardRslt.testCount = ctucMainCtlBoard.testCount;
                                  testMainCtlBoardRslt.realTestCount = ctucMainCtlBoard.realTestCount;
