@@ -343,6 +343,10 @@ namespace testInterface
                 if (ret == MessageBoxResult.No) { e.Cancel = true; return; }
                 Common.FlushMemory();
             }
+            if (this.thePrinter != null)
+            {
+                this.thePrinter.CloseCOM();
+            }
             // The hook added in Window_Loaded is removed so the closed window no longer gets
             // device-change messages.
             var source = PresentationSource.FromVisual(this) as HwndSource;

@@ -479,6 +479,10 @@ namespace testInterface
                 }
                 Common.FlushMemory();
             }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
             source.RemoveHook(new HwndSourceHook(WndProc));//移除监听接口 
         }

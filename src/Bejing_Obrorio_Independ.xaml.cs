@@ -703,6 +703,10 @@ namespace testInterface
                 }
                 intefaceCommon.Common.FlushMemory();
             }
+            if (thePrinter != null)
+            {
+                thePrinter.CloseCOM();
+            }
             // remove handle on window closing
             HwndSource source = PresentationSource.FromVisual(this) as HwndSource;
             source.RemoveHook(new HwndSourceHook(WndProc));

@@ -586,6 +586,10 @@ namespace testInterface
                 }
                 Common.Common.FlushMemory();
             }
+            if (this.thePrinter_Independ != null)
+            {
+                this.thePrinter_Independ.CloseCOM();
+            }
             // The same WndProc added in Window_Loaded is removed here so device messages stop
             // reaching a closed window.
             HwndSource source = (HwndSource)PresentationSource.FromVisual(this);
