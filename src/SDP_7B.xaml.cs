@@ -277,9 +277,9 @@ namespace testInterface
                     }
 
                     // The port name string starts right after the fixed three-uint header of
-                    // DEV_BROADCAST_PORT (12 bytes), so its offset is lParam + 12; the (int) cast
-                    // assumes a 32-bit process, since a 64-bit pointer would be truncated.
-                    string sComPort = Marshal.PtrToStringUni(new IntPtr((int)lParam + Marshal.SizeOf(
+                    // DEV_BROADCAST_PORT (12 bytes), so its offset is lParam + 12, taken on the
+                    // whole 64-bit pointer.
+                    string sComPort = Marshal.PtrToStringUni(new IntPtr(lParam.ToInt64() + Marshal.SizeOf(
                         typeof(DEV_BROADCAST_PORT_Fixed)))
                         );
 
