@@ -4,7 +4,7 @@ namespace testInterface
     using System;
     using System.Windows;
 
-    public class Progress
+    public class Program
     {
         /// <summary>
         /// WPF needs the startup thread to be single-threaded apartment.
