@@ -26,9 +26,9 @@ namespace testInterface
         }
         public static System.Windows.Forms.DialogResult Show(string msg, SolidColorBrush clr)
         {
-            MessageBoxEx win2 = new MessageBoxEx(msg, clr);
+            MessageBoxEx box = new MessageBoxEx(msg, clr);
             // Blocks until the window closes.
-            win2.ShowDialog();
+            box.ShowDialog();
             // Always returns default(DialogResult), which is None, whichever way the window was
             // closed.
             return new System.Windows.Forms.DialogResult();
