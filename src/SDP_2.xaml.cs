@@ -323,7 +323,7 @@ namespace testInterface
 
             // Results are gathered only after the test loop reports it is no longer running, so
             // the counts are final; the wait runs off the UI thread so the window is not blocked.
-            Thread watiCircleTest = new Thread(() =>
+            Thread waitCircleTest = new Thread(() =>
             {
                 while (this.ctucSDP_2.isRunning)
                 {
@@ -350,8 +350,8 @@ namespace testInterface
                     MessageBox.Show(msg);
                 }));
             });
-            watiCircleTest.IsBackground = true;
-            watiCircleTest.Start();
+            waitCircleTest.IsBackground = true;
+            waitCircleTest.Start();
         }
 
 
@@ -476,11 +476,11 @@ namespace testInterface
                     {
                         // Only the common header is read first; its device type decides whether
                         // the rest of the buffer can be treated as a port broadcast.
-                        DEV_BROADCAST_HDR v = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
+                        DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
 
                         // Removal of anything other than a COM port (for example a volume or
                         // interface) is ignored.
-                        if (v.dbch_devicetype != DBT_DEVTYP_PORT)
+                        if (hdr.dbch_devicetype != DBT_DEVTYP_PORT)
                         {
                             return IntPtr.Zero;
                         }
