@@ -8,7 +8,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.IO;
 using System.Windows.Controls;
-using System.Runtime.CompilerServices;
 using Xceed.Wpf.Toolkit;
 using JuDingPrinter.SDP_2D;
 using JuDingPrinter.Common;
@@ -544,8 +543,8 @@ namespace testInterface
             {
                 testRslt.GetInkInfoFailCount++;
                 JuDingPrinter.log.WriteLog(logFileName, "墨水情况异常：" + ex.Message);
-                string strOper1 = Common.RemoveLastChar(Common.GetBtnText(btnGetInkInfo), "√");
-                Common.UpdateMsgTxt(ucsmSDP_2C.lbMsg, strOper1 + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnGetInkInfo), "√");
+                Common.UpdateMsgTxt(ucsmSDP_2C.lbMsg, btnText + "操作异常：" + ex.Message);
             }
 
         }
@@ -655,8 +654,8 @@ namespace testInterface
             {
                 testRslt.GetPaperInfoFailCount++;
                 JuDingPrinter.log.WriteLog(logFileName, "纸张情况异常：" + ex.Message);
-                string strOper1 = Common.RemoveLastChar(Common.GetBtnText(btnGetPaperInfo), "√");
-                Common.UpdateMsgTxt(ucsmSDP_2C.lbMsg, strOper1 + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnGetPaperInfo), "√");
+                Common.UpdateMsgTxt(ucsmSDP_2C.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
 
@@ -903,8 +902,7 @@ namespace testInterface
                 }
                 else
                 {
-                    // FindCOM is given the saved port. If that name is empty, the shown code does
-                    // not tell what FindCOM does with it.
+                    // FindCOM is given the saved port, which may be empty.
                     thePrinter.FindCOM(lastcom);
                 }
 
