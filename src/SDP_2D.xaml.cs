@@ -129,9 +129,9 @@ namespace testInterface
                     if (wParam.ToInt32() == DBT_DEVICE_REMOVE_COMPLETE)
                     {
                         //将消息传递过来的第二个参数IParam转换为想要的结构体类型
-                        DEV_BROADCAST_HDR com = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
+                        DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
                         //判断消息类型,只接收COM口类型的消息(串口被拔出)
-                        if (com.dbch_devicetype != DBT_DEVTYP_PORT)
+                        if (hdr.dbch_devicetype != DBT_DEVTYP_PORT)
                         {
                             // Non-port devices such as USB drives also raise this message and are
                             // ignored here.
@@ -963,10 +963,10 @@ namespace testInterface
         /// </summary>
         private void LightOperate(Button btn, string lightNumber)
         {
-            string subFucName = "";
+            string funcName = "";
             try
             {
-                subFucName = Common.RemoveLastChar(Common.GetBtnText(btn), "√");
+                funcName = Common.RemoveLastChar(Common.GetBtnText(btn), "√");
                 if (ctucSDP_2D.SwitchBtn(listSelect, btn))
                     return;
 
@@ -976,7 +976,7 @@ namespace testInterface
             }
             catch (Exception err)
             {
-                Common.UpdateMsgTxt(ucsmSDP_2D.lbMsg, subFucName + "操作异常：" + err.Message);
+                Common.UpdateMsgTxt(ucsmSDP_2D.lbMsg, funcName + "操作异常：" + err.Message);
             }
         }
 
