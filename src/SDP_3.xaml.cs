@@ -1,7 +1,6 @@
 namespace testInterface
 {
     using System;
-    using System.CodeDom.Compiler;
     using System.ComponentModel;
     using System.Runtime.InteropServices;
     using System.Windows;
@@ -19,7 +18,7 @@ namespace testInterface
     /// <summary>
     /// SDP_3.xaml 的交互逻辑
     /// </summary>
-    public partial class SDP_3 : ChildWindow, System.Windows.Markup.IComponentConnector
+    public partial class SDP_3 : ChildWindow
     {
         #region 公共变量
         private JuDingPrinter.SDP_3.SDP_3_Class thePrinter;
@@ -135,7 +134,7 @@ namespace testInterface
         }
         private void CtucSDP_3_DoRealWorkEvent()
         {
-            // instance is never assigned in the code shown, so it is passed as-is.
+            // instance is never assigned, so it is passed as null.
             AutoTestCommon.TestInterface<SDP_3>(listSelect, instance, interval);
         }
         private void CtucSDP_3_StopCircleTestEvent(object sender, RoutedEventArgs e)
@@ -233,8 +232,8 @@ namespace testInterface
             }
             catch (Exception err)
             {
-                string title = Common.RemoveLastChar(Common.GetBtnText(btnIR_CUT), "√");
-                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, title + "操作异常：" + err.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnIR_CUT), "√");
+                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, btnText + "操作异常：" + err.Message);
             }
         }
         private void btnSwitchLight_Click(object sender, RoutedEventArgs e)
@@ -250,8 +249,8 @@ namespace testInterface
             }
             catch (Exception err)
             {
-                string title = Common.RemoveLastChar(Common.GetBtnText(btnSwitchLight), "√");
-                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, title + "操作异常：" + err.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnSwitchLight), "√");
+                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, btnText + "操作异常：" + err.Message);
             }
         }
         private void btnSwitchLed_Click(object sender, RoutedEventArgs e)
@@ -265,8 +264,8 @@ namespace testInterface
             }
             catch (Exception err)
             {
-                string title = Common.RemoveLastChar(Common.GetBtnText(btnSwitchLed), "√");
-                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, title + "操作异常：" + err.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnSwitchLed), "√");
+                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, btnText + "操作异常：" + err.Message);
             }
         }
         private void TurnOnOffLight(Button btn, string lightNumber)
@@ -312,8 +311,8 @@ namespace testInterface
             catch (Exception ex)
             {
                 testRslt.PaperTwoFailCount++;
-                string title = Common.RemoveLastChar(Common.GetBtnText(btnPaperTwo), "√");
-                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, title + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnPaperTwo), "√");
+                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, btnText + "操作异常：" + ex.Message);
                 log.WriteLog(logFileName, "纸张二异常：" + ex.Message);
             }
         }
@@ -324,13 +323,13 @@ namespace testInterface
                 if (ctucSDP_3.SwitchBtn(listSelect, btnInk))
                     return;
                 testRslt.InkCount++;
-                List<JuDingPrinter.Interface.InkBoxInfo> theR = thePrinter.GetInkInfo();
+                List<JuDingPrinter.Interface.InkBoxInfo> theInkInfo = thePrinter.GetInkInfo();
                 string forShow = "墨水情况测试：\r\n";
-                var total = theR.Count;
+                var total = theInkInfo.Count;
                 // Cartridges are numbered from 1 for display, while the list is indexed from 0.
                 for (int i = 1; i <= total; i++)
                 {
-                    forShow += string.Format("墨盒{0}：{1}  ", i.ToString(), theR[i - 1].HasInk ? "有墨" : "无墨") + "\r\n";
+                    forShow += string.Format("墨盒{0}：{1}  ", i.ToString(), theInkInfo[i - 1].HasInk ? "有墨" : "无墨") + "\r\n";
                 }
                 log.WriteLog(logFileName, forShow);
                 testRslt.InkSuccessCount++;
@@ -340,8 +339,8 @@ namespace testInterface
             catch (Exception ex)
             {
                 testRslt.InkFailCount++;
-                string title = Common.RemoveLastChar(Common.GetBtnText(btnInk), "√");
-                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, title + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnInk), "√");
+                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, btnText + "操作异常：" + ex.Message);
                 log.WriteLog(logFileName, "墨水情况异常：" + ex.Message);
             }
         }
@@ -365,8 +364,8 @@ namespace testInterface
             catch (Exception ex)
             {
                 testRslt.PaperOneFailCount++;
-                string title = Common.RemoveLastChar(Common.GetBtnText(btnPaperOne), "√");
-                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, title + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnPaperOne), "√");
+                Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, btnText + "操作异常：" + ex.Message);
                 log.WriteLog(logFileName, "纸张一异常：" + ex.Message);
             }
         }
@@ -379,9 +378,9 @@ namespace testInterface
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     //获得墨水信息
-                    List<JuDingPrinter.Interface.InkBoxInfo> theR = thePrinter.GetInkInfo();
+                    List<JuDingPrinter.Interface.InkBoxInfo> theInkInfo = thePrinter.GetInkInfo();
                     string forShow = "";
-                    var total = theR.Count;
+                    var total = theInkInfo.Count;
                     //已经检测到有墨的墨水集合
                     var checkInks = new List<JuDingPrinter.Interface.InkBoxInfo>();
                     var testTimespan = int.Parse(cbboxTestTimeSpan.SelectedItem.ToString());
@@ -407,18 +406,18 @@ namespace testInterface
                                     Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, total.ToString() + "个墨水测试结束\r\n");
                                     break;
                                 }
-                                theR = thePrinter.GetInkInfo();
+                                theInkInfo = thePrinter.GetInkInfo();
                                 // total is taken from the first read before the thread starts, so a
                                 // later poll with fewer entries ends the loop through the catch below.
                                 for (int i = 1; i <= total; i++)
                                 {
                                     // Once a cartridge has shown ink it is not reported again, so each
                                     // cartridge is logged once, the first time it reads as inked.
-                                    if (checkInks.Contains(theR[i - 1]))
+                                    if (checkInks.Contains(theInkInfo[i - 1]))
                                         continue;
-                                    if (theR[i - 1].HasInk)
+                                    if (theInkInfo[i - 1].HasInk)
                                     {
-                                        checkInks.Add(theR[i - 1]);
+                                        checkInks.Add(theInkInfo[i - 1]);
                                         forShow += "墨盒" + i.ToString() + "：有墨\r\n";
                                         Common.UpdateMsgTxt(ucsmSDP_3.lbMsg, "墨盒" + i.ToString() + "：有墨\r\n");
                                     }
@@ -456,9 +455,9 @@ namespace testInterface
                 }));
 
             }
-            catch (ThreadAbortException temp)
+            catch (ThreadAbortException ex)
             {
-                MessageBox.Show("循环测试墨水线程异常：" + temp.Message);
+                MessageBox.Show("循环测试墨水线程异常：" + ex.Message);
             }
             catch (Exception ex)
             {
