@@ -173,10 +173,10 @@ namespace testInterface
                         // Example: a structure at 0x1000 puts the port name at 0x100C. ToInt64
                         // keeps the whole pointer in a 64-bit process.
                         IntPtr pName = new IntPtr(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed)));
-                        string usbName = Marshal.PtrToStringUni(pName);
+                        string portName = Marshal.PtrToStringUni(pName);
                         // A removal of any other port, for example another USB serial adapter,
                         // leaves the session alone.
-                        if (usbName != thePrinter.UsingCOM)
+                        if (portName != thePrinter.UsingCOM)
                         {
                             return IntPtr.Zero;
                         }
