@@ -658,8 +658,8 @@ namespace testInterface
                         // through the dispatcher.
                         this.Dispatcher.Invoke(new Action(() =>
                         {
-                            filmSize = comboBox1.Text;
-                            infoType = comboBox2.Text;
+                            filmSize = cbboxSize.Text;
+                            infoType = cbboxType.Text;
                         }));
 
                         // Text that does not match any option leaves the number at 0.
@@ -1001,14 +1001,14 @@ namespace testInterface
                         while (removed)
                         {
                             removed = false;
-                            foreach (ComboBoxItem item in comboBox1.Items)
+                            foreach (ComboBoxItem item in cbboxSize.Items)
                             {
                                 if (!str.Contains(item.Content.ToString()))
                                 {
                                     ComboBoxItem toRemove = item;
                                     this.Dispatcher.Invoke(new Action(() =>
                                     {
-                                        comboBox1.Items.Remove(toRemove);
+                                        cbboxSize.Items.Remove(toRemove);
                                     }));
                                     removed = true;
                                     break;
