@@ -154,8 +154,8 @@ namespace testInterface
                         // lParam points to a DEV_BROADCAST_HDR, and only its device-type field is
                         // read here to filter the message before anything else is read from the
                         // buffer.
-                        DEV_BROADCAST_HDR devType = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
-                        if (devType.dbch_devicetype != DBT_DEVTYP_PORT)//只关心端口类型的消息
+                        DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
+                        if (hdr.dbch_devicetype != DBT_DEVTYP_PORT)//只关心端口类型的消息
                         {
                             return IntPtr.Zero;
                         }
@@ -613,9 +613,9 @@ namespace testInterface
                     Thread.Sleep(100);
                 }
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                log.WriteLog(logfile, "查询打印状态异常：" + msg.Message);
+                log.WriteLog(logfile, "查询打印状态异常：" + ex.Message);
             }
         }
         private void btnCheckError_Click(object sender, RoutedEventArgs e)
@@ -1014,7 +1014,7 @@ namespace testInterface
         private List<Button> listAllBtns = null;
         private void CtucHQ_508_DoRealWorkEvent()
         {
-            // AutoTestCommon.TestInterface is given instance, and the constructor never sets it.
+            // AutoTestCommon.TestInterface is given instance, which the main window sets on opening.
             AutoTestCommon.TestInterface<HQ_508>(listSelect, instance, interval);
         }
 
