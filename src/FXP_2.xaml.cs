@@ -106,7 +106,7 @@ namespace testInterface
                 }
                 else if (msg == WM_DEVICE_CHANGE)
                 {//监测到打印机状态发生改变消息
-                    if (wParam.ToInt32() == (int)DBT_DEVICE_REMOVE_COMPLETE)
+                    if (wParam.ToInt32() == DBT_DEVICE_REMOVE_COMPLETE)
                     {//设备已经拔出                      
                         DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
                         // Removal messages also arrive for volumes, interfaces and other device
@@ -120,11 +120,11 @@ namespace testInterface
                         // the three uint header fields, so the offset is the size of
                         // DEV_BROADCAST_PORT_Fixed (12 bytes). Adding a field to that struct would
                         // shift the read and the name would never match.
-                        string tmpString = Marshal.PtrToStringUni(new IntPtr(lParam.ToInt64() +
+                        string portName = Marshal.PtrToStringUni(new IntPtr(lParam.ToInt64() +
                             Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         // Only the removal of the port this printer is using closes it; unplugging
                         // any other serial device leaves the session open.
-                        if (tmpString != thePrinter.UsingCOM)
+                        if (portName != thePrinter.UsingCOM)
                             return IntPtr.Zero;
                         if (thePrinter.IsFindCOM)
                         {
@@ -354,10 +354,10 @@ namespace testInterface
         #region 复位系统测试
         private void btnResetSystem_Click(object sender, RoutedEventArgs e)
         {
-            string msg = "";
+            string btnText = "";
             try
             {
-                msg = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnResetSystem), "√");
+                btnText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnResetSystem), "√");
                 // SwitchBtn returns true when the click only toggled the button's selection for
                 // cycle testing; in that case no device command is sent. The same rule holds in
                 // every test handler.
@@ -373,7 +373,7 @@ namespace testInterface
             }
             catch (Exception exx)
             {
-                Common.Common.UpdateMsgTxt(ucsmFXP_2.lbMsg, msg + "操作异常：" + exx.Message);
+                Common.Common.UpdateMsgTxt(ucsmFXP_2.lbMsg, btnText + "操作异常：" + exx.Message);
             }
         }
         #endregion
@@ -516,9 +516,9 @@ namespace testInterface
                 // success or a failure.
                 ReflectCommon.AddClassFieldValue<TestResult>(testRslt, btnText + "测试次数", 1);
                 var infos = thePrinter.GetInkInfo();
-                foreach (var pbInfo in infos)
+                foreach (var inkInfo in infos)
                 {
-                    textRslt += string.Format("墨盒{0}:{1}\r\n", pbInfo.BoxNumber, pbInfo.HasInk ? "有墨" : "无墨");
+                    textRslt += string.Format("墨盒{0}:{1}\r\n", inkInfo.BoxNumber, inkInfo.HasInk ? "有墨" : "无墨");
                 }
                 ReflectCommon.AddClassFieldValue<TestResult>(testRslt, btnText + "测试成功次数", 1);
                 log.WriteLog(logFileName, textRslt + "\r\n");
@@ -536,10 +536,10 @@ namespace testInterface
         #region 废墨信息
         private void btnWastedInkInfo_Click(object sender, RoutedEventArgs e)
         {
-            string msg = "";
+            string btnText = "";
             try
             {
-                msg = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnWastedInkInfo), "√");
+                btnText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnWastedInkInfo), "√");
                 if (ctucFXP_2.SwitchBtn(listSelect, btnWastedInkInfo))
                     return;
                 string rslt = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnWastedInkInfo,
@@ -549,7 +549,7 @@ namespace testInterface
             }
             catch (Exception exx)
             {
-                Common.Common.UpdateMsgTxt(ucsmFXP_2.lbMsg, msg + "操作异常：" + exx.Message);
+                Common.Common.UpdateMsgTxt(ucsmFXP_2.lbMsg, btnText + "操作异常：" + exx.Message);
             }
         }
         #endregion
@@ -805,10 +805,10 @@ namespace testInterface
         #region 让无人感应装置判断是否有人在正面
         private void btnIsSomeoneStandFront_Click(object sender, RoutedEventArgs e)
         {
-            string msg = "";
+            string btnText = "";
             try
             {
-                msg = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnIsSomeoneStandFront), "√");
+                btnText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnIsSomeoneStandFront), "√");
                 if (ctucFXP_2.SwitchBtn(listSelect, btnIsSomeoneStandFront))
                     return;
                 string rslt = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btnIsSomeoneStandFront,
@@ -818,7 +818,7 @@ namespace testInterface
             }
             catch (Exception exx)
             {
-                Common.Common.UpdateMsgTxt(ucsmFXP_2.lbMsg, msg + "操作异常：" + exx.Message);
+                Common.Common.UpdateMsgTxt(ucsmFXP_2.lbMsg, btnText + "操作异常：" + exx.Message);
             }
         }        
         #endregion
