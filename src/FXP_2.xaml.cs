@@ -258,8 +258,8 @@ namespace testInterface
         }
         private void CtucFXP_2_DoRealWorkEvent()
         {
-            // instance is never assigned in this class, so it is passed as null unless something
-            // outside sets it.
+            // instance is never assigned in this class; the main window sets it when it opens
+            // this panel.
             AutoTestCommon.TestInterface<FXP_2>(listSelect, instance, interval);
         }
 
@@ -301,8 +301,8 @@ namespace testInterface
 
         private void CtucFXP_2_StartCircleTestEvent(object sender, RoutedEventArgs e)
         {
-            // thePrinter is created only by the background Init thread, so before Init has made it
-            // a cycle is refused like one without a port.
+            // thePrinter is created only on a background thread (Init or OpenCOM), so before it
+            // exists a cycle is refused like one without a port.
             if (thePrinter == null || !thePrinter.IsFindCOM)
             {
                 MessageBox.Show("未找到串口！请重新打开本窗口进行查找串口！");
@@ -328,7 +328,7 @@ namespace testInterface
         private void FXP_2_Closing(object sender, CancelEventArgs e)
         {
             // When the close comes from the close-child message, the confirmation dialog is
-            // skipped and only the hook is removed.
+            // skipped; the port is still closed and the hook removed.
             if (closeSelf)
             {
                 MessageBoxResult mHintResult = MessageBox.Show("确定要关闭FXP_2测试工具?", "提示", MessageBoxButton.YesNo);
