@@ -515,11 +515,11 @@ namespace testInterface
 
         private IntPtr GetChildHwnd(string version)
         {
-            foreach (string child in dictChildHwnds.Keys)
+            foreach (string key in dictChildHwnds.Keys)
             {
-                if (child == version)
+                if (key == version)
                 {
-                    return dictChildHwnds[child];
+                    return dictChildHwnds[key];
                 }
             }
             return IntPtr.Zero;
@@ -650,11 +650,11 @@ namespace testInterface
 
                 SerialClass theCom = new SerialClass("COM5", 9600);
                 // Opening is tried twice before giving up.
-                bool reTry = theCom.openPort();
-                if (reTry == false)
+                bool opened = theCom.openPort();
+                if (opened == false)
                 {
-                    reTry = theCom.openPort();
-                    if (reTry == false)
+                    opened = theCom.openPort();
+                    if (opened == false)
                     {
                         MessageBox.Show("打开串口失败");
                         return;
@@ -662,14 +662,14 @@ namespace testInterface
                 }
                 // This drives 3001 passes, from 3000 down to 0, each starting a new thread about
                 // 10 ms after the last. LckCom puts their port access in order.
-                int iiiii = 3000;
+                int countdown = 3000;
 
-                byte[] recvbuf1 = new byte[9];
+                byte[] recvbuf = new byte[9];
 
                 int i = 0;
 
                 Thread th = null;
-                while (iiiii >= 0)
+                while (countdown >= 0)
                 {
                     try
                     {
@@ -689,10 +689,10 @@ namespace testInterface
                                     // The log shows findCOMCmdArray[0], but the bytes actually
                                     // sent are ctlAllExportLedCmdArray[0].
                                     JuDingPrinter.log.WriteLog(path, "线程:" + Thread.CurrentThread.ManagedThreadId.ToString() + "  =>发送 " + Common.ByteToHexString(findCOMCmdArray[0]));
-                                    // All threads share recvbuf1, so each reply overwrites the
+                                    // All threads share recvbuf, so each reply overwrites the
                                     // last. The wait is 200.
-                                    theCom.SendCommand(ctlAllExportLedCmdArray[0], ref recvbuf1, 200);
-                                    JuDingPrinter.log.WriteLog(path, "线程:" + Thread.CurrentThread.ManagedThreadId.ToString() + "  =>接收 " + Common.ByteToHexString(recvbuf1));
+                                    theCom.SendCommand(ctlAllExportLedCmdArray[0], ref recvbuf, 200);
+                                    JuDingPrinter.log.WriteLog(path, "线程:" + Thread.CurrentThread.ManagedThreadId.ToString() + "  =>接收 " + Common.ByteToHexString(recvbuf));
 
                                     Thread.CurrentThread.Abort();
 
@@ -726,7 +726,7 @@ namespace testInterface
 
                     Thread.Sleep(10);
 
-                    iiiii--;
+                    countdown--;
                 }
 
                 MessageBox.Show("测试结束");
