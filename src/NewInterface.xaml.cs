@@ -1704,26 +1704,26 @@ namespace testInterface
                 // enabled.
                 if (strBarCode.StartsWith("55") && strBarCode.Contains("0D"))
                 {
-                    byte[] byte1 = Common.Common.HexStringToByte(strBarCode);
+                    byte[] frame = Common.Common.HexStringToByte(strBarCode);
                     // Trailing zero bytes are cut off so that the last byte can be checked for the
                     // 0x0D terminator.
-                    int endZeroCount = comInstance.CalcEndZeroCount(byte1);
-                    byte[] byte2 = new byte[byte1.Length - endZeroCount];
-                    System.Array.Copy(byte1, byte2, byte2.Length);
+                    int endZeroCount = comInstance.CalcEndZeroCount(frame);
+                    byte[] trimmedFrame = new byte[frame.Length - endZeroCount];
+                    System.Array.Copy(frame, trimmedFrame, trimmedFrame.Length);
 
                     // The frame must still start with 0x55 and end with 0x0D after trimming.
                     // Otherwise the text falls through and is used as a barcode.
-                    if (byte2[0] == 0x55 && byte2[byte2.Length - 1] == 0x0d)
+                    if (trimmedFrame[0] == 0x55 && trimmedFrame[trimmedFrame.Length - 1] == 0x0d)
                     {
                         string result = "";
                         result += strBarCode + "报文解析结果=>\r\n";
                         
                         // The untrimmed bytes are passed to AnalysisProtocolFrame. Only the
                         // validity check uses the trimmed copy.
-                        byte[] cmd = comInstance.AnalysisProtocolFrame(byte1);
+                        byte[] cmd = comInstance.AnalysisProtocolFrame(frame);
                         // 0xFF at byte index 5 marks a frame the host sent. Any other value is
                         // decoded as a reply, and its result is also parsed.
-                        if (byte1[5] == 0xff)
+                        if (frame[5] == 0xff)
                         {
                             result += "发送指令：";
                             result += comInstance.GetCmdCodeString(JuDingPrinter.Common.Common.ByteToHexString(cmd, "-"));
@@ -1772,16 +1772,16 @@ namespace testInterface
                 string msg = "";
                 if (!string.IsNullOrEmpty(ret.ErrorCode))
                 {
-                    JuDingPrinter.Common.ErrorCode.EmErrorCode t = (JuDingPrinter.Common.ErrorCode.EmErrorCode)Enum.Parse(typeof(JuDingPrinter.Common.ErrorCode.EmErrorCode), ret.ErrorCode);
+                    JuDingPrinter.Common.ErrorCode.EmErrorCode errorCode = (JuDingPrinter.Common.ErrorCode.EmErrorCode)Enum.Parse(typeof(JuDingPrinter.Common.ErrorCode.EmErrorCode), ret.ErrorCode);
                     msg = btnText + "通信失败，错误码：" + ret.ErrorCode;
-                    msg += "，错误码定义：" + JuDingPrinter.Common.EnumDescription.GetFieldText(t) + "，\r\n";
+                    msg += "，错误码定义：" + JuDingPrinter.Common.EnumDescription.GetFieldText(errorCode) + "，\r\n";
                     msg += "错误消息：" + ret.Message + "\r\n";
                 }
                 else
                 {
                     msg = btnText + "通信成功，返回结果=>" + ret.Result + "\r\n";
 
-                    string[] ctrlNames = null;
+                    string[] itemLabels = null;
                     if (ret.Data != null)
                     {
                         // Looks up the caption's data labels in the current board. The lookup
@@ -1790,7 +1790,7 @@ namespace testInterface
                         {
                             if (item.Key == btnText)
                             {
-                                ctrlNames = item.Value[2];
+                                itemLabels = item.Value[2];
                                 break;
                             }
                         }
@@ -1800,7 +1800,7 @@ namespace testInterface
                         {
                             // Labels are consumed in order, one per data item. There must be at
                             // least as many labels as returned items, or indexing throws.
-                            msg += (ctrlNames != null && ctrlNames.Length > 0 && !string.IsNullOrEmpty(ctrlNames[0]) ? ctrlNames[j++] + "：" + item.Name : item.Name) + "，实际返回值：" + item.Value + "\r\n";
+                            msg += (itemLabels != null && itemLabels.Length > 0 && !string.IsNullOrEmpty(itemLabels[0]) ? itemLabels[j++] + "：" + item.Name : item.Name) + "，实际返回值：" + item.Value + "\r\n";
                         }
                     }
                 }
@@ -2072,11 +2072,11 @@ namespace testInterface
         /// <summary>
         /// 接收驱动主动上报的事件
         /// </summary>
-        /// <param name="obj"></param>
-        private void ComInstance_AutoReportEvent(JuDingPrinter.Interface.JuDingPrinterEntity.AutoReportEventEnum obj)
+        /// <param name="reportType"></param>
+        private void ComInstance_AutoReportEvent(JuDingPrinter.Interface.JuDingPrinterEntity.AutoReportEventEnum reportType)
         {
             string msg = "";
-            switch (obj)                
+            switch (reportType)                
             {
                 case JuDingPrinter.Interface.JuDingPrinterEntity.AutoReportEventEnum.Status:
                     msg = "主动上报状态\r\n"; break;
@@ -2270,7 +2270,7 @@ namespace testInterface
         /// <summary>
         /// 查找串口
         /// </summary>
-        private void OpenCOM(bool state)
+        private void OpenCOM(bool firstInit)
         {
             try
             {
@@ -2279,7 +2279,7 @@ namespace testInterface
                 // An empty largeBoardType means no board answered.
                 if (comInstance == null || string.IsNullOrEmpty(comInstance.largeBoardType))
                 {
-                    AfterInitProcess(false, "未知板子型号", "", state);
+                    AfterInitProcess(false, "未知板子型号", "", firstInit);
                     comInstance = null;
                     return;
                 }
@@ -2290,7 +2290,7 @@ namespace testInterface
                 {
                     AddBtn(item.boardType);
                     type = item.boardType.Contains("：") ? item.boardType.Split('：')[1] : item.boardType;
-                    AfterInitProcess(item.state, type, item.com, state);
+                    AfterInitProcess(item.state, type, item.com, firstInit);
                     IsFindCOM = item.state;
 
                     // A random barcode from 1 to 99999998 is filled in so a log file name exists
@@ -2330,10 +2330,10 @@ namespace testInterface
         /// <summary>
         /// 使用代码创建Button
         /// </summary>
-        /// <param name="Name"></param>
-        /// <param name="Content"></param>
+        /// <param name="name"></param>
+        /// <param name="content"></param>
         /// <returns></returns>
-        private bool CreateBtn(string Name, string Content,string cmd)
+        private bool CreateBtn(string name, string content,string cmd)
         {
             try
             {
@@ -2346,10 +2346,10 @@ namespace testInterface
                     } 
                     Button b = new Button
                     {
-                        Name = Name,
-                        Content = Content,
+                        Name = name,
+                        Content = content,
                         Height = 45,
-                        Width = Content.Length * 18,
+                        Width = content.Length * 18,
                         HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
                         Margin = new System.Windows.Thickness(totalBtnWidth, totalBtnHeight, 0, 0),
                         VerticalAlignment = System.Windows.VerticalAlignment.Top,
@@ -2427,10 +2427,10 @@ namespace testInterface
                 // If SwitchBtn reports the click as a selection toggle, no command is sent.
                 if (ctucNewBoard.SwitchBtn(listSelect, btn)) { return; }
 
-                string args = "";
+                string cmd = "";
                 // Tag is read through the Dispatcher because the circle test calls this method
                 // from a worker thread.
-                this.Dispatcher.Invoke(new Action(() => { args = btn.Tag.ToString(); }));
+                this.Dispatcher.Invoke(new Action(() => { cmd = btn.Tag.ToString(); }));
 
                 swInterfaceTestUseTime.Reset();
                 // Timing covers only SendCmd plus the type lookup. That time in ms is what
@@ -2438,7 +2438,7 @@ namespace testInterface
                 swInterfaceTestUseTime.Restart();
 
                 // 发送命令(等待应答)
-                JuDingPrinter.Interface.RetVal retVal = comInstance.SendCmd(args);
+                JuDingPrinter.Interface.RetVal retVal = comInstance.SendCmd(cmd);
 
                 // The type is refreshed from the driver so that PrintResult looks up labels for
                 // the board actually answering.
