@@ -2389,7 +2389,7 @@ namespace testInterface
                 foreach (var item in dictBoards[type])
                 {
                     // Name comes from Value[1][0] and Tag from Value[0][0].
-                    CreateBtn(item.Value[1][0].ToString(), item.Key, item.Value[0][0].ToString());
+                    CreateBtn(item.Value[1][0], item.Key, item.Value[0][0]);
                     arrFuncs.Add(item.Key);
                 }
             }
