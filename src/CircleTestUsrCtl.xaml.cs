@@ -220,7 +220,7 @@ namespace testInterface
         /// "实际测试轮数" entry must come before any "测试耗时" entry, or the average divides by zero rounds
         /// and gives Infinity or NaN.
         /// </summary>
-        public string PrintTestResult(ArrayList arrResut)
+        public string PrintTestResult(ArrayList arrResult)
         {
             StringBuilder msg = new StringBuilder();
             bool isSucceedZero = false;
@@ -229,13 +229,13 @@ namespace testInterface
             bool isHardWareError = false;
 
             int testTimes = 0;
-            int tempCount=0;
+            int funcNo=0;
             msg.Append("==============循环测试结果=============\r\n");
             msg.Append("开始时间：" + startTime.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n");
             // The entries for one function are expected in the order: count, success, failure,
             // time. The count entry resets the three flags, so they only describe the current
             // function.
-            foreach (string str in arrResut)
+            foreach (string str in arrResult)
             {
                 string[] temp = str.Split(':');
                 if (temp[2] == "计划测试轮数" || temp[2] == "实际测试轮数")
@@ -252,7 +252,7 @@ namespace testInterface
                     isSucceedZero = false;
                     isFailedZero = false;
                     isTestTimeZero = false;
-                    msg.Append("（" + (++tempCount).ToString() + "）");
+                    msg.Append("（" + (++funcNo).ToString() + "）");
                     msg.Append(temp[2] + "：" + temp[1]);
                     if (temp[1] == "0")
                     {
@@ -315,7 +315,7 @@ namespace testInterface
         /// (the label text before "测试") is in arrFuncs. Entries of excluded functions leave the
         /// flags untouched.
         /// </summary>
-        public string PrintTestResult(ArrayList arrResut,ArrayList arrFuncs)
+        public string PrintTestResult(ArrayList arrResult,ArrayList arrFuncs)
         {
             StringBuilder msg = new StringBuilder();
             bool isSucceedZero = false;
@@ -324,10 +324,10 @@ namespace testInterface
             bool isHardWareError = false;
 
             int testTimes = 0;
-            int tempCount = 0;
+            int funcNo = 0;
             msg.Append("==============循环测试结果=============\r\n");
             msg.Append("开始时间：" + startTime.ToString("yyyy-MM-dd HH:mm:ss") + "\r\n");
-            foreach (string str in arrResut)
+            foreach (string str in arrResult)
             {
                 string[] temp = str.Split(':');
                 if (temp[2] == "计划测试轮数" || temp[2] == "实际测试轮数")
@@ -344,7 +344,7 @@ namespace testInterface
                     isSucceedZero = false;
                     isFailedZero = false;
                     isTestTimeZero = false;
-                    msg.Append("（" + (++tempCount).ToString() + "）");
+                    msg.Append("（" + (++funcNo).ToString() + "）");
                     msg.Append(temp[2].Substring(0, temp[2].IndexOf("测试")) + "->次数：" + temp[1]);
                     if (temp[1] == "0")
                     {
