@@ -94,7 +94,7 @@ namespace testInterface
                         // For device-change messages, lParam points at a DEV_BROADCAST_HDR. The
                         // header is read first because only dbch_devicetype says whether the
                         // larger port structure follows.
-                        DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)System.Runtime.InteropServices.Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
+                        DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
                         if (hdr.dbch_devicetype == DBT_DEVTYP_PORT)
                         {
                             // A port can be unplugged before Init has created thePrinter; there is
@@ -105,10 +105,10 @@ namespace testInterface
                             }
 
                             //将lParam+DEV_BROADCAST_PORT_Fixed 就能得到设备名  
-                            string sPortNmae = System.Runtime.InteropServices.Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + System.Runtime.InteropServices.Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                            string portName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                             // Removals of other serial ports are ignored. Only the port this
                             // window opened triggers the close path.
-                            if (sPortNmae != thePrinter.UsingCOM)
+                            if (portName != thePrinter.UsingCOM)
                             {
                                 return IntPtr.Zero;
                             }
@@ -507,15 +507,14 @@ namespace testInterface
             return true;
         }
         /// <summary>
-        /// Expects the AsyncdelegatePaper as AsyncState. The local is named deleLight but holds the
-        /// paper delegate.
+        /// Expects the AsyncdelegatePaper as AsyncState.
         /// </summary>
         private void CallbackMethodPaper(IAsyncResult ar)
         {
-            AsyncdelegatePaper deleLight = (AsyncdelegatePaper)ar.AsyncState;
+            AsyncdelegatePaper delePaper = (AsyncdelegatePaper)ar.AsyncState;
             Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, "纸张异步调用完了");
 
-            deleLight.EndInvoke(ar);
+            delePaper.EndInvoke(ar);
         }
 
         private bool testResetSystem()
@@ -528,10 +527,10 @@ namespace testInterface
         /// </summary>
         private void CallbackMethodResetSystem(IAsyncResult ar)
         {
-            AsyncdelegateResetSystem deleLight = (AsyncdelegateResetSystem)ar.AsyncState;
+            AsyncdelegateResetSystem deleResetSystem = (AsyncdelegateResetSystem)ar.AsyncState;
             Common.UpdateMsgTxt(ucsmSDP_7A_1_1.lbMsg, "重置系统异步调用完了");
 
-            deleLight.EndInvoke(ar);
+            deleResetSystem.EndInvoke(ar);
         }
 
         private void test()
@@ -539,10 +538,10 @@ namespace testInterface
             // The loop bound is inclusive, so 301 iterations run. Each starts three background
             // threads at once, giving 903 threads that call the light, paper and reset handlers
             // directly, outside the Dispatcher.
-            int cishu = 300;
-            for (int i = 0; i <= cishu; i++)
+            int loopCount = 300;
+            for (int i = 0; i <= loopCount; i++)
             {
-                Thread aaa = new Thread(new ThreadStart(delegate()
+                Thread lightThread = new Thread(new ThreadStart(delegate()
                 {
                     if (thePrinter.IsVerson_1_0)
                     {
@@ -553,23 +552,23 @@ namespace testInterface
                         LightOperate(btnSwitch7280_1Light, "7");
                     }
                 }));
-                aaa.IsBackground = true;
+                lightThread.IsBackground = true;
 
-                Thread bbb = new Thread(new ThreadStart(delegate()
+                Thread paperThread = new Thread(new ThreadStart(delegate()
                 {
                     btnPaper7280_Click(null, null);
                 }));
-                bbb.IsBackground = true;
+                paperThread.IsBackground = true;
 
-                Thread ccc = new Thread(new ThreadStart(delegate()
+                Thread resetThread = new Thread(new ThreadStart(delegate()
                 {
                     btnResetSystem_Click(null, null);
                 }));
-                ccc.IsBackground = true;
+                resetThread.IsBackground = true;
 
-                aaa.Start();
-                bbb.Start();
-                ccc.Start();
+                lightThread.Start();
+                paperThread.Start();
+                resetThread.Start();
             }
         }
         
