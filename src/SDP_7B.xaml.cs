@@ -463,8 +463,8 @@ namespace testInterface
             }
             catch (Exception ex)
             {
-                string reallytheText = Common.RemoveLastChar(Common.GetBtnText(btnIsSomeStandFront), "√");
-                Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, reallytheText + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnIsSomeStandFront), "√");
+                Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
 
@@ -488,8 +488,8 @@ namespace testInterface
             }
             catch (Exception ex)
             {
-                string reallytheText = Common.RemoveLastChar(Common.GetBtnText(btnResetSystem), "√");
-                Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, reallytheText + "操作异常：" + ex.Message);
+                string btnText = Common.RemoveLastChar(Common.GetBtnText(btnResetSystem), "√");
+                Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, btnText + "操作异常：" + ex.Message);
             }
         }
 
@@ -499,26 +499,26 @@ namespace testInterface
         #region 开灯关灯的方法
         private void TurnOnOffLight(Button btn, string lightNumber)
         {
-            string reallytheText = string.Empty;
+            string btnText = string.Empty;
             string showMsg = string.Empty;
 
-            reallytheText = AutoTestCommon.RemoveLastChar(Common.GetBtnText(btn), "√");
+            btnText = AutoTestCommon.RemoveLastChar(Common.GetBtnText(btn), "√");
             // The caption's first character holds the light state: "开" sends turn-on and the
             // caption becomes "关", and the other way round, so the caption must start with one of
             // these two single characters.
-            if (reallytheText.StartsWith("开"))
+            if (btnText.StartsWith("开"))
             {
 
                 showMsg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btn,
                     thePrinter.TurnOnLight(lightNumber).IsLight, logFileName, "成功", "失败");
                 // Substring(1) drops only the one-character verb and keeps the rest of the name.
-                Common.SetBtnText(btn, "关" + reallytheText.Substring(1));
+                Common.SetBtnText(btn, "关" + btnText.Substring(1));
             }
             else
             {
                 showMsg = AutoTestCommon.CalculTestCount<TestResult>(testRslt, btn,
                     thePrinter.TurnOffLight(lightNumber).IsLight, logFileName, "成功", "失败");
-                Common.SetBtnText(btn, "开" + reallytheText.Substring(1));
+                Common.SetBtnText(btn, "开" + btnText.Substring(1));
             }
             Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, showMsg + "\r\n");
         }
@@ -536,12 +536,12 @@ namespace testInterface
 
         private void LightOperate(Button btn, string lightNumber)
         {
-            string reallytheText = "";
+            string btnText = "";
             try
             {
                 // The name is read before SwitchBtn so the error message below still has a name if
                 // anything after it throws.
-                reallytheText = Common.RemoveLastChar(Common.GetBtnText(btn), "√");
+                btnText = Common.RemoveLastChar(Common.GetBtnText(btn), "√");
                 if (ctucSDP_7B.SwitchBtn(listSelect, btn))
                 {
                     return;
@@ -553,7 +553,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
-                Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, reallytheText + "操作异常：" + ex.Message);
+                Common.UpdateMsgTxt(ucsmSDP_7B.lbMsg, btnText + "操作异常：" + ex.Message);
             }
 
         }

@@ -121,9 +121,9 @@ namespace testInterface
                     {
                         // The header is read first only to learn the device type; the port layout
                         // is used only after the type is confirmed to be a port.
-                        DEV_BROADCAST_HDR de = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
+                        DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
                         //非设备端口类型
-                        if (de.dbch_devicetype != DBT_DEVTYP_PORT)
+                        if (hdr.dbch_devicetype != DBT_DEVTYP_PORT)
                         {
                             return IntPtr.Zero;
                         }
@@ -218,9 +218,9 @@ namespace testInterface
             //清空选择按钮
             ctucSDP_8.UnSelectAllEvent += CtucSDP_8_UnSelectAllEvent;
             //条码输入
-            ucbcocSDP_8.InputBarCodeEvent += UcbcocSDP_8_InputBarCodeEvent; ;
+            ucbcocSDP_8.InputBarCodeEvent += UcbcocSDP_8_InputBarCodeEvent;
             //切换COM
-            ucbcocSDP_8.SwitchComEvent += UcbcocSDP_8_SwitchComEvent; ;
+            ucbcocSDP_8.SwitchComEvent += UcbcocSDP_8_SwitchComEvent;
         }
 
         private void UcbcocSDP_8_SwitchComEvent(object sender, RoutedEventArgs e)
@@ -237,9 +237,9 @@ namespace testInterface
 
                 // Port searching blocks, so it runs on a background thread; OpenCOM reaches the UI
                 // only through Dispatcher.Invoke.
-                System.Threading.Thread tt = new System.Threading.Thread(OpenCOM);
-                tt.IsBackground = true;
-                tt.Start();
+                System.Threading.Thread openComThread = new System.Threading.Thread(OpenCOM);
+                openComThread.IsBackground = true;
+                openComThread.Start();
             }
             //关闭串口
             else
@@ -304,12 +304,12 @@ namespace testInterface
             //未查找到墨水串口，不进行墨水相关接口测试
             if (!thePrinter.IsFindInkCOM)
             {
-                List<Button> tt = new List<Button>();
-                tt.Add(btnInk);
-                tt.Add(btnWastedInk);
-                tt.Add(btnResetInkSystem);
+                List<Button> inkBtns = new List<Button>();
+                inkBtns.Add(btnInk);
+                inkBtns.Add(btnWastedInk);
+                inkBtns.Add(btnResetInkSystem);
 
-                foreach (Button item in tt)
+                foreach (Button item in inkBtns)
                 {
                     //将按钮文本改为未选择状态
                     AutoTestCommon.UnSelectBtn(item);
@@ -322,17 +322,17 @@ namespace testInterface
             //未查找到纸张串口，不进行纸张相关接口测试
             if (!thePrinter.IsFindPaperCOM)
             {
-                List<Button> tt = new List<Button>();
-                tt.Add(btnPaper);
-                tt.Add(btnResetPaperSystem);
-                tt.Add(btnLED1);
-                tt.Add(btnLED2);
-                tt.Add(btnLED3);
-                tt.Add(btnLED4);
-                tt.Add(btnLED5);
-                tt.Add(btnLED6);
+                List<Button> paperBtns = new List<Button>();
+                paperBtns.Add(btnPaper);
+                paperBtns.Add(btnResetPaperSystem);
+                paperBtns.Add(btnLED1);
+                paperBtns.Add(btnLED2);
+                paperBtns.Add(btnLED3);
+                paperBtns.Add(btnLED4);
+                paperBtns.Add(btnLED5);
+                paperBtns.Add(btnLED6);
 
-                foreach (Button item in tt)
+                foreach (Button item in paperBtns)
                 {
                     //将按钮文本改为未选择状态
                     AutoTestCommon.UnSelectBtn(item);
@@ -358,7 +358,7 @@ namespace testInterface
             ctucSDP_8.StopCircleTest();
 
             //处理线程中的连续操作
-            System.Threading.Thread tt = new System.Threading.Thread(() =>
+            System.Threading.Thread stopThread = new System.Threading.Thread(() =>
             {
                 // This waits on a background thread for the current round to finish, so results
                 // are collected only after the last operation has counted itself.
@@ -383,8 +383,8 @@ namespace testInterface
                     MessageBox.Show(rslt);
                 }));
             });
-            tt.IsBackground = true;
-            tt.Start();
+            stopThread.IsBackground = true;
+            stopThread.Start();
         }
 
         /// <summary>
@@ -553,9 +553,9 @@ namespace testInterface
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Searching for ports runs off the UI thread so the window can paint while it waits.
-            System.Threading.Thread tt = new System.Threading.Thread(Init);
-            tt.IsBackground = true;
-            tt.Start();
+            System.Threading.Thread initThread = new System.Threading.Thread(Init);
+            initThread.IsBackground = true;
+            initThread.Start();
 
             // The hook needs a window handle, which exists only after the window has loaded, so it
             // cannot go in the constructor.
@@ -623,8 +623,8 @@ namespace testInterface
             {
                 testRslt.InkFailCount++;
                 log.WriteLog(logFileName, "墨水异常：" + err.Message);
-                string preText1 = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnInk), "√");
-                Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText1 + "操作异常：" + err.Message);
+                string preText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnInk), "√");
+                Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText + "操作异常：" + err.Message);
             }
         }
 
@@ -727,8 +727,8 @@ namespace testInterface
             {
                 testRslt.PaperFailCount++;
                 log.WriteLog(logFileName, "纸盒7280(1)异常：" + err.Message);
-                string preText1 = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnPaper), "√");
-                Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText1 + "操作异常：" + err.Message);
+                string preText = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btnPaper), "√");
+                Common.Common.UpdateMsgTxt(ucsmSDP_8.lbMsg, preText + "操作异常：" + err.Message);
             }
         }
 

@@ -438,10 +438,10 @@ namespace testInterface
                     {
                        // Only the common header is read first; the port-name layout may be assumed
                        // only once the device type below is confirmed to be a port.
-                       DEV_BROADCAST_HDR usbDetail = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
+                       DEV_BROADCAST_HDR hdr = (DEV_BROADCAST_HDR)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_HDR));
                        // Removals of anything other than a serial port, such as disks or USB
                        // interfaces, are ignored here.
-                       if (usbDetail.dbch_devicetype != DBT_DEVTYP_PORT)
+                       if (hdr.dbch_devicetype != DBT_DEVTYP_PORT)
                        {
                            return IntPtr.Zero;
                        }
@@ -641,18 +641,18 @@ namespace testInterface
                 // skips them.
                 if (thePrinter.IsFindInkCOM == false)
                 {
-                    List<Button> bb = new List<Button>();
-                    bb.Add(btnInk451);
-                    bb.Add(btnInk7280_1);
-                    bb.Add(btnInk7280_2);
-                    bb.Add(btnWastedInk);
-                    bb.Add(btnAddInkFault);
-                    bb.Add(btnResetInkSystem);
+                    List<Button> inkBtns = new List<Button>();
+                    inkBtns.Add(btnInk451);
+                    inkBtns.Add(btnInk7280_1);
+                    inkBtns.Add(btnInk7280_2);
+                    inkBtns.Add(btnWastedInk);
+                    inkBtns.Add(btnAddInkFault);
+                    inkBtns.Add(btnResetInkSystem);
 
-                    foreach (Button b in bb)
+                    foreach (Button btn in inkBtns)
                     {
-                        AutoTestCommon.UnSelectBtn(b);
-                        this.listSelect.Remove(b);
+                        AutoTestCommon.UnSelectBtn(btn);
+                        this.listSelect.Remove(btn);
                     }
                     Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, "未能找到墨水串口，不进行墨水相关接口测试！！！" + "\r\n");
                 }
@@ -661,23 +661,23 @@ namespace testInterface
                 // the presence sensor.
                 if (thePrinter.IsFindPaperCOM == false)
                 {
-                    List<Button> bb = new List<Button>();
-                    bb.Add(btnPaper7280_1);
-                    bb.Add(btnPaper7280_2);
-                    bb.Add(btnPaper451_1);
-                    bb.Add(btnPaper451_2);
-                    bb.Add(btnIsSomeStandFront);
-                    bb.Add(btnResetPaperSystem);
-                    bb.Add(btnLED1);
-                    bb.Add(btnLED2);
-                    bb.Add(btnLED3);
-                    bb.Add(btnSwitch451PaperLight);
-                    bb.Add(btnSwitchLight);
+                    List<Button> paperBtns = new List<Button>();
+                    paperBtns.Add(btnPaper7280_1);
+                    paperBtns.Add(btnPaper7280_2);
+                    paperBtns.Add(btnPaper451_1);
+                    paperBtns.Add(btnPaper451_2);
+                    paperBtns.Add(btnIsSomeStandFront);
+                    paperBtns.Add(btnResetPaperSystem);
+                    paperBtns.Add(btnLED1);
+                    paperBtns.Add(btnLED2);
+                    paperBtns.Add(btnLED3);
+                    paperBtns.Add(btnSwitch451PaperLight);
+                    paperBtns.Add(btnSwitchLight);
 
-                    foreach (Button b in bb)
+                    foreach (Button btn in paperBtns)
                     {
-                        AutoTestCommon.UnSelectBtn(b);
-                        this.listSelect.Remove(b);
+                        AutoTestCommon.UnSelectBtn(btn);
+                        this.listSelect.Remove(btn);
                     }
                     Common.UpdateMsgTxt(ucsmSDP_8B.lbMsg, "未能找到纸张串口，不进行纸张相关接口测试！！！" + "\r\n");
                 }
@@ -1900,9 +1900,9 @@ namespace testInterface
                 {
                     // With no ink port the ink tests are hidden; they stay in listAllBtns and are
                     // unticked at the start of each loop round.
-                    List<Button> remove2_0Btns = new List<Button>() { btnInk451, btnInk7280_1, btnInk7280_2,
-                    btnWastedInk, btnAddInkFault, btnResetInkSystem }; ;
-                    foreach (Button btn in remove2_0Btns)
+                    List<Button> inkBtns = new List<Button>() { btnInk451, btnInk7280_1, btnInk7280_2,
+                    btnWastedInk, btnAddInkFault, btnResetInkSystem };
+                    foreach (Button btn in inkBtns)
                     {
                         btn.Visibility = Visibility.Hidden;
                     }
@@ -1913,12 +1913,12 @@ namespace testInterface
                 {
                     // With no paper port every paper-side test is hidden, including lights and the
                     // presence sensor.
-                    List<Button> remove2_0Btns = new List<Button>() { btnPaper7280_1, btnPaper7280_2,
+                    List<Button> paperBtns = new List<Button>() { btnPaper7280_1, btnPaper7280_2,
                     btnPaper451_1,
                     btnPaper451_2, btnIsSomeStandFront, btnResetPaperSystem, btnLED1, 
                     btnLED2, btnLED3, btnSwitch451PaperLight,  btnSwitchLight 
                 };
-                    foreach (Button btn in remove2_0Btns)
+                    foreach (Button btn in paperBtns)
                     {
                         btn.Visibility = Visibility.Hidden;
                     }
@@ -2046,11 +2046,11 @@ namespace testInterface
                 string strLastUsingCOM = string.Empty;
                 // Fallback value when the record cannot be read; it is not used while
                 // strLastUsingCOM stays empty.
-                string[] ss = new string[1];
+                string[] comPorts = new string[1];
                 try
                 {
                     strLastUsingCOM = Common.GetLastCom(LastComPath);
-                    ss = strLastUsingCOM.Split('|');
+                    comPorts = strLastUsingCOM.Split('|');
                 }
                 catch
                 {
@@ -2065,10 +2065,10 @@ namespace testInterface
                     {
                         // A record with no '|' has one element, so reading index 1 throws and the
                         // catch below deletes the record.
-                        if (string.IsNullOrEmpty(ss[0]) == false || string.IsNullOrEmpty(ss[1]) == false)
+                        if (string.IsNullOrEmpty(comPorts[0]) == false || string.IsNullOrEmpty(comPorts[1]) == false)
                         {
 
-                            thePrinter = new JuDingPrinter.SDP_8B.SDP_8B_Class(ss[0], ss[1]);
+                            thePrinter = new JuDingPrinter.SDP_8B.SDP_8B_Class(comPorts[0], comPorts[1]);
                             if (thePrinter.IsFindInkCOM == false && thePrinter.IsFindPaperCOM == false)
                             {
                                 thePrinter = null;
@@ -2089,7 +2089,7 @@ namespace testInterface
                 {
                     if (!string.IsNullOrEmpty(strLastUsingCOM))
                     {
-                        thePrinter.FindCOM(ss[0], ss[1]);
+                        thePrinter.FindCOM(comPorts[0], comPorts[1]);
                     }
                     else
                     {

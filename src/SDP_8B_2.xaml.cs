@@ -585,8 +585,8 @@ namespace testInterface
         {
             if (closeSelf)
             {
-                MessageBoxResult s = MessageBox.Show("确定要关闭SDP_8B_2测试工具?", "提示", MessageBoxButton.YesNo);
-                if (s == MessageBoxResult.No)
+                MessageBoxResult result = MessageBox.Show("确定要关闭SDP_8B_2测试工具?", "提示", MessageBoxButton.YesNo);
+                if (result == MessageBoxResult.No)
                 {
                     e.Cancel = true;
                     return;
@@ -708,7 +708,7 @@ namespace testInterface
                 List<JuDingPrinter.Interface.InkBoxInfo> listInk = thePrinter.GetInkInfo();
                 string rslt = "墨水情况测试：\r\n";
                 int theLen = listInk.Count;
-                string strTmp = "";
+                string boxName = "";
                 // The loop runs from 1 to count and indexes with i − 1. An empty list adds no
                 // lines but still counts as a success.
                 for (int i = 1; i <= theLen; i++)
@@ -721,32 +721,32 @@ namespace testInterface
                         case "1":
                         case "5":
                         case "10":
-                            strTmp = "C";
+                            boxName = "C";
                             break;
                         case "2":
                         case "6":
                         case "11":
-                            strTmp = "M";
+                            boxName = "M";
                             break;
                         case "3":
                         case "7":
                         case "12":
-                            strTmp = "Y";
+                            boxName = "Y";
                             break;
                         case "4":
                         case "8":
                         case "13":
-                            strTmp = "BK";
+                            boxName = "BK";
                             break;
                         case "9":
                         case "14":
-                            strTmp = "MBK";
+                            boxName = "MBK";
                             break;
                         default:
-                            strTmp = "未识别墨盒编号";
+                            boxName = "未识别墨盒编号";
                             break;
                     }
-                    rslt += string.Format("墨盒{0}：{1}  ", strTmp, listInk[i - 1].HasInk ? "有墨" : "无墨") + "\r\n";
+                    rslt += string.Format("墨盒{0}：{1}  ", boxName, listInk[i - 1].HasInk ? "有墨" : "无墨") + "\r\n";
                 }
 
                 JuDingPrinter.log.WriteLog(logFileName, rslt);
