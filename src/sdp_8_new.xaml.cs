@@ -122,11 +122,11 @@ namespace testInterface
                         // The port name is read as a Unicode string that starts right after the
                         // fixed three-uint header of the port broadcast structure, so it only
                         // works while DEV_BROADCAST_PORT_Fixed keeps exactly those three fields.
-                        string output = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        string portName = Marshal.PtrToStringUni((IntPtr)(lParam.ToInt64() + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
                         // A removed port that is neither the ink port nor the paper port in use is
                         // ignored, so unplugging unrelated serial devices leaves the session
                         // alone.
-                        if (output != thePrinter.UsingInkCOM && output != thePrinter.UsingPaperCOM)
+                        if (portName != thePrinter.UsingInkCOM && portName != thePrinter.UsingPaperCOM)
                         {
                             return IntPtr.Zero;
                         }
@@ -136,7 +136,7 @@ namespace testInterface
                         if (thePrinter.IsFindInkCOM || thePrinter.IsFindPaperCOM)
                         {
                             if (ctucSDP_8_new.isCircleTesting) CtucSDP_8_StopCircleTestEvent(null, null);
-                            Common.Common.UpdateMsgTxt(ucsmSDP_8_new.lbMsg, $"串口设备被拔出，自动关闭串口！");
+                            Common.Common.UpdateMsgTxt(ucsmSDP_8_new.lbMsg, "串口设备被拔出，自动关闭串口！");
                             thePrinter.CloseCOM();
                             ucbcocSDP_8_new.btnSwitchCOM.Content = "打开串口";
                             Common.Common.switch_button_state(gbFunc, false); //关闭按钮
@@ -145,7 +145,7 @@ namespace testInterface
                         }
                         else
                         {
-                            Common.Common.UpdateMsgTxt(ucsmSDP_8_new.lbMsg, $"串口设备被拔出！");
+                            Common.Common.UpdateMsgTxt(ucsmSDP_8_new.lbMsg, "串口设备被拔出！");
                         }
                     }
                 }
@@ -187,7 +187,7 @@ namespace testInterface
 
 
 
-        #region 00000核心
+        #region 核心
         public SDP_8_new()
         {
             InitializeComponent();
@@ -422,7 +422,7 @@ namespace testInterface
         /// <param name="msg">消息内容</param>
         private void UpdateWindowTitle(string msg)
         {
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(new Action(() =>
             {
                 this.Caption = msg;
             }));
@@ -525,7 +525,7 @@ namespace testInterface
 
 
 
-        #region 111功能
+        #region 功能
 
 
         private void btnInk_Click(object sender, RoutedEventArgs e)
@@ -575,7 +575,6 @@ namespace testInterface
                 {
                     return;
                 }
-                string btnContent = string.Empty;//代表按钮
                 // Try, success and fail counters for this button and the log line are handled
                 // inside CalculTestCount from the returned bool.
                 string calRslt = AutoTestCommon.CalculTestCount(testRslt, btnWastedInk, thePrinter.IsWasteInkFull().TheBool, logFileName, "满", "未满");
@@ -598,7 +597,6 @@ namespace testInterface
                 {
                     return;
                 }
-                string btnContent = string.Empty;//代表按钮
                 string calRslt = AutoTestCommon.CalculTestCount(testRslt, btnResetInkSystem, thePrinter.ResetInk().TheBool, logFileName, "成功", "失败");
                 Common.Common.UpdateMsgTxt(this.ucsmSDP_8_new.lbMsg, $"{calRslt}{Environment.NewLine}");
                 ctucSDP_8_new.JudgeCirTestingBtnStatus(listSelect, btnResetInkSystem);
@@ -622,7 +620,6 @@ namespace testInterface
                 string strbtnText = Common.Common.GetBtnText(btnPaper);
                 if (strbtnText.EndsWith("√")) strbtnText = strbtnText.Substring(0, strbtnText.IndexOf('√'));
                 testRslt.PaperCount++;
-                string result = string.Empty;
                 // Unlike the ink test, an empty list adds no line but still counts as success.
                 List<PaperBoxInfo> rslt = thePrinter.GetPaperInfo();
                 string msg = $"{strbtnText}测试：{Environment.NewLine}";
@@ -652,7 +649,6 @@ namespace testInterface
                 {
                     return;
                 }
-                string btnContent = string.Empty;//代表按钮
                 string calRslt = AutoTestCommon.CalculTestCount(testRslt, btnResetPaperSystem, thePrinter.ResetPaper().TheBool, logFileName, "成功", "失败");
                 Common.Common.UpdateMsgTxt(this.ucsmSDP_8_new.lbMsg, $"{calRslt}{Environment.NewLine}");
                 ctucSDP_8_new.JudgeCirTestingBtnStatus(listSelect, btnResetPaperSystem);
@@ -674,7 +670,6 @@ namespace testInterface
         {
             string btnContent = string.Empty;
             string calRslt = string.Empty;
-            string result = string.Empty;
             btnContent = AutoTestCommon.RemoveLastChar(Common.Common.GetBtnText(btn), "√");//获取所执行按钮
             // The caption decides the action: an "on" caption turns the lamp on and then flips the
             // caption to "off", so caption and lamp stay in step only when each call goes through.
@@ -756,7 +751,7 @@ namespace testInterface
 
 
 
-        #region 2开关串口
+        #region 开关串口
         /// <summary>
         /// firstInit true keeps the function buttons off until a bar code is entered; false enables
         /// the whole window after a reopen.
@@ -777,7 +772,7 @@ namespace testInterface
             }
             else
             {
-                UpdateWindowTitle(this.title + $"（纸张串口：未找到， 墨水串口：未找到）");
+                UpdateWindowTitle(this.title + "（纸张串口：未找到， 墨水串口：未找到）");
             }
 
             // The found ports are saved even if one or both are empty, e.g. "COM3|" when only ink
