@@ -324,7 +324,6 @@ namespace testInterface
             interval = interval * 1000;
             // Starting a run replaces the result object, so every counter restarts from zero for
             // the new run.
-            testRslt = null;
             testRslt = new TestResult();
             SetBtnEnable(false);
             ctucSDP_7A_1_1.StartCircleTest();

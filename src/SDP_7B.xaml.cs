@@ -207,7 +207,6 @@ namespace testInterface
 
             // A fresh TestResult for each loop run, so counts from an earlier run or from manual
             // clicks are not carried over.
-            testRslt = null;
             testRslt = new TestResult();
             Common.switch_button_state(gridSDP_7B, false);
             ctucSDP_7B.StartCircleTest();

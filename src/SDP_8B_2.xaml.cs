@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using _HwndSource = System.Windows.Interop.HwndSource;
+using System.Windows.Interop;
 
 using JuDingPrinter;
 using JuDingPrinter.SDP_8B;
@@ -136,7 +136,7 @@ namespace testInterface
         public double childHeight;//子窗口高度
 
         List<Button> listSelect = new List<Button>();//用于存放选择的按钮
-        SDP_8B_2.TestResult testRslt = new SDP_8B_2.TestResult();//轮询测试结果
+        TestResult testRslt = new TestResult();//轮询测试结果
 
         public SDP_8B_2 instance = null;
 
@@ -576,7 +576,7 @@ namespace testInterface
             interval = interval * 1000;
             // The counters restart with every new circle test, so a summary covers only its own
             // session.
-            testRslt = new SDP_8B_2.TestResult();
+            testRslt = new TestResult();
             Common.switch_button_state(listAllBtns, false);
             ctucSDP_8B_2.StartCircleTest();
         }
@@ -601,7 +601,7 @@ namespace testInterface
                 thePrinter.CloseCOM();
             }
             //去掉窗体事件监听
-            _HwndSource source = (_HwndSource)_HwndSource.FromVisual(this);
+            HwndSource source = (HwndSource)HwndSource.FromVisual(this);
             // Removing the hook stops device-change messages from reaching this window's controls
             // after it closes.
             source.RemoveHook(WndProc);
@@ -835,7 +835,7 @@ namespace testInterface
 
             // The hook can only be attached after the window has a native handle, which is why
             // this happens in Loaded and not in the constructor.
-            var source = _HwndSource.FromVisual(this) as _HwndSource;
+            var source = HwndSource.FromVisual(this) as HwndSource;
             source.AddHook(WndProc);
         }
 

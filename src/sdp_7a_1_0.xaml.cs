@@ -253,18 +253,18 @@ namespace testInterface
                 // this code runs off the UI thread.
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    JuDingPrinter.Common.Common.switch_button_state(gridSDP_7A_1_0, true);
+                    Common.Common.switch_button_state(gridSDP_7A_1_0, true);
                     // With the port closed (a removed device, or a loop started after closing it)
                     // the function buttons stay off, as the close itself left them.
                     if (ucbcocSDP_7A_1_0.btnSwitchCOM.Content.ToString().StartsWith("打开"))
                     {
-                        JuDingPrinter.Common.Common.switch_button_state(gridFunc, false);
+                        Common.Common.switch_button_state(gridFunc, false);
                     }
                     testRslt.testCount = ctucSDP_7A_1_0.testCount;
                     testRslt.realTestCount = ctucSDP_7A_1_0.realTestCount;
-                    var rslt = ctucSDP_7A_1_0.PrintTestResult(JuDingPrinter.Common.ReflectCommon.GetClassProperties(testRslt));
+                    var rslt = ctucSDP_7A_1_0.PrintTestResult(ReflectCommon.GetClassProperties(testRslt));
                     // 将结果保存到日志文件
-                    JuDingPrinter.log.WriteLog(logFileName, rslt);
+                    log.WriteLog(logFileName, rslt);
                     // 在执行机器事件末尾，弹出本次测试结果信息
                     ctucSDP_7A_1_0.btnStopTest.IsEnabled = false;
                     MessageBox.Show(rslt);
@@ -289,7 +289,6 @@ namespace testInterface
             interval = interval * 1000;
             // A fresh result object is created for every loop, so counters from earlier manual
             // clicks or earlier loops are not carried into this run's totals.
-            testRslt = null;
             testRslt = new TestResult();
             Common.Common.switch_button_state(gridSDP_7A_1_0, false);
             ctucSDP_7A_1_0.StartCircleTest();
