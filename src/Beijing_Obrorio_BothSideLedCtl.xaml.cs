@@ -134,7 +134,7 @@ namespace testInterface
                         if (retStr != this.thePrinter.UsingCOM) { return IntPtr.Zero; }
 
                         //此串口没有找到或者找到的串口被拔出
-                        if ((bool)this.thePrinter.IsFindCOM)
+                        if (this.thePrinter.IsFindCOM)
                         {
                             // A running cycle is stopped first so its worker stops sending
                             // commands to a port that is about to be closed.
@@ -287,7 +287,7 @@ namespace testInterface
                 {
                     Common.switch_button_state(this.gridBeijing_Obrorio_BothSideLedCtl, true);//允许操作
                     // A port closed during the cycle (device unplugged) keeps its light buttons off.
-                    Common.switch_button_state(this.gpboxBothsideLedControlBoard, (bool)this.thePrinter.IsFindCOM);
+                    Common.switch_button_state(this.gpboxBothsideLedControlBoard, this.thePrinter.IsFindCOM);
                     this.ucbcocBothSideLedCtl.btnSwitchCOM.IsEnabled = true;
                     this.ctucBothsideLedCtlBoard.btnStopTest.IsEnabled = false;
                     // The planned and real round counts live in the cycle control and are copied
@@ -309,7 +309,7 @@ namespace testInterface
         {
             // Nothing is sent unless a port was found; a click before Init has created thePrinter
             // gets the same message.
-            if (this.thePrinter == null || (bool)!this.thePrinter.IsFindCOM)
+            if (this.thePrinter == null || !this.thePrinter.IsFindCOM)
             {
                 MessageBox.Show("未找到串口！请重新打开本窗口进行查找串口！");
                 return;
@@ -618,7 +618,7 @@ namespace testInterface
         public void AfterInitProcess(bool firstInit)
         {
             string titleTemp = string.Empty;
-            if ((bool)this.thePrinter.IsFindCOM)
+            if (this.thePrinter.IsFindCOM)
             {
                 this.Dispatcher.Invoke(new Action(() =>
                 {
@@ -657,7 +657,7 @@ namespace testInterface
 
             // The port in use is saved even when none was found, so the next start reads whatever
             // UsingCOM holds then.
-            File.WriteAllText(LastComPath, (string)this.thePrinter.UsingCOM);
+            File.WriteAllText(LastComPath, this.thePrinter.UsingCOM);
         }
         #endregion
 
