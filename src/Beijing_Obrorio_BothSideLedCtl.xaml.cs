@@ -130,8 +130,8 @@ namespace testInterface
                         // The port name is a UTF-16 string that starts right after the fixed
                         // header, so it is read at lParam plus the size of the three-field header
                         // struct; only removals whose name equals the open port go on.
-                        var retStr = Marshal.PtrToStringUni((IntPtr)((Int64)lParam + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
-                        if (retStr != this.thePrinter.UsingCOM) { return IntPtr.Zero; }
+                        var portName = Marshal.PtrToStringUni((IntPtr)((Int64)lParam + Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed))));
+                        if (portName != this.thePrinter.UsingCOM) { return IntPtr.Zero; }
 
                         //此串口没有找到或者找到的串口被拔出
                         if (this.thePrinter.IsFindCOM)
