@@ -693,7 +693,7 @@ namespace testInterface
         {
             int result = 0;
             string btnLightType = string.Empty;
-            string ckvtStates = string.Empty;
+            string msg = string.Empty;
             //LED灯状态
             btnLightType = AutoTestCommon.RemoveLastChar(Common.Common.GetBtnText(btn), "√");
 
@@ -733,17 +733,17 @@ namespace testInterface
                 {
                     result = 0;
                 }
-                ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btn, tofReturn && curReturn, logFileName, "成功", "失败");
+                msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btn, tofReturn && curReturn, logFileName, "成功", "失败");
                 // The caption flips to "关" even on failure, so the next click sends the turn-off
                 // command.
                 Common.Common.SetBtnText(btn, "关" + btnLightType.Substring(1));//开灯失败后灯可能已经点亮
             }
             else
             {
-                ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btn, thePrinter_Independ.TurnOffLight(lightType).IsLight, logFileName, "成功", "失败");
+                msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btn, thePrinter_Independ.TurnOffLight(lightType).IsLight, logFileName, "成功", "失败");
                 Common.Common.SetBtnText(btn, "开" + btnLightType.Substring(1));
             }
-            Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, ckvtStates + "\r\n");
+            Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, msg + "\r\n");
             return result;
         }
 
@@ -980,8 +980,8 @@ namespace testInterface
                 #region 震动报警器状态逻辑：总控测试：用户点击，返回值：大于0为成功
 
                 // The two result labels name the alarm state instead of pass or fail.
-                string ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnCheckShakeAlarmStatus, thePrinter_Independ.GetShakeAlarmStatus().TheBool, logFileName, "有震动", "无震动");
-                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, ckvtStates + "\r\n");
+                string msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnCheckShakeAlarmStatus, thePrinter_Independ.GetShakeAlarmStatus().TheBool, logFileName, "有震动", "无震动");
+                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, msg + "\r\n");
                 #endregion
                 ctucMainCtlBoard.JudgeCirTestingBtnStatus(this.listSelectMainCtlBoard, btnCheckShakeAlarmStatus);
             }
@@ -1007,8 +1007,8 @@ namespace testInterface
                 }
                 #region 获取入钞口灯状态
                 // "开" and "关" here label the reported light state.
-                string ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnMoneyEntryLightState, thePrinter_Independ.GetMoneyEntryLightStatus().TheBool, logFileName, "开", "关");
-                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, ckvtStates + "\r\n");
+                string msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnMoneyEntryLightState, thePrinter_Independ.GetMoneyEntryLightStatus().TheBool, logFileName, "开", "关");
+                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, msg + "\r\n");
                 #endregion
                 ctucMainCtlBoard.JudgeCirTestingBtnStatus(this.listSelectMainCtlBoard, btnMoneyEntryLightState);
             }
@@ -1029,21 +1029,21 @@ namespace testInterface
                     return;
                 }
                 #region 震动报警器逻辑：总控测试：用户点击，返回值：无
-                string ckvtStates = string.Empty;
+                string msg = string.Empty;
                 string btnTxt = AutoTestCommon.RemoveLastChar(Common.Common.GetBtnText(btnOpenCloseShakeAlarm), "√");
                 // As with the lights, the caption prefix selects the command and then flips so the
                 // next click does the opposite.
                 if (btnTxt.StartsWith("开"))
                 {
-                    ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnOpenCloseShakeAlarm, thePrinter_Independ.OpenShakeAlarm().TheBool, logFileName, "成功", "失败");
+                    msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnOpenCloseShakeAlarm, thePrinter_Independ.OpenShakeAlarm().TheBool, logFileName, "成功", "失败");
                     Common.Common.SetBtnText(btnOpenCloseShakeAlarm, "关" + btnTxt.Substring(1));
                 }
                 else
                 {
-                    ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnOpenCloseShakeAlarm, thePrinter_Independ.CloseShakeAlarm().TheBool, logFileName, "成功", "失败");
+                    msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnOpenCloseShakeAlarm, thePrinter_Independ.CloseShakeAlarm().TheBool, logFileName, "成功", "失败");
                     Common.Common.SetBtnText(btnOpenCloseShakeAlarm, "开" + btnTxt.Substring(1));
                 }
-                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, ckvtStates + "\r\n");
+                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, msg + "\r\n");
                 #endregion
                 ctucMainCtlBoard.JudgeCirTestingBtnStatus(this.listSelectMainCtlBoard, btnOpenCloseShakeAlarm);
             }
@@ -1068,8 +1068,8 @@ namespace testInterface
                     return;
                 }
                 #region 主控板复位逻辑：总控测试：用户点击，返回值：大于0为成功
-                string ckvtStates = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnResetSystem, thePrinter_Independ.ResetSystem().TheBool, logFileName, "成功", "失败");
-                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, ckvtStates + "\r\n");
+                string msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btnResetSystem, thePrinter_Independ.ResetSystem().TheBool, logFileName, "成功", "失败");
+                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, msg + "\r\n");
                 #endregion
                 ctucMainCtlBoard.JudgeCirTestingBtnStatus(this.listSelectMainCtlBoard, btnResetSystem);
             }
