@@ -692,12 +692,12 @@ namespace testInterface
         private int TurnOnOffLight(System.Windows.Controls.Button btn, LightInfo.EnumLightType lightType)
         {
             int result = 0;
-            string btnLightType = string.Empty;
+            string btnTxt = string.Empty;
             string msg = string.Empty;
             //LED灯状态
-            btnLightType = AutoTestCommon.RemoveLastChar(Common.Common.GetBtnText(btn), "√");
+            btnTxt = AutoTestCommon.RemoveLastChar(Common.Common.GetBtnText(btn), "√");
 
-            if (btnLightType.StartsWith("开"))
+            if (btnTxt.StartsWith("开"))
             {
                 bool tofReturn = thePrinter_Independ.TurnOnLight(lightType).IsLight;
                 string curInkStates = string.Empty;
@@ -736,12 +736,12 @@ namespace testInterface
                 msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btn, tofReturn && curReturn, logFileName, "成功", "失败");
                 // The caption flips to "关" even on failure, so the next click sends the turn-off
                 // command.
-                Common.Common.SetBtnText(btn, "关" + btnLightType.Substring(1));//开灯失败后灯可能已经点亮
+                Common.Common.SetBtnText(btn, "关" + btnTxt.Substring(1));//开灯失败后灯可能已经点亮
             }
             else
             {
                 msg = AutoTestCommon.CalculTestCount<MainCtlBoardTestRsltClass>(testMainCtlBoardRslt, btn, thePrinter_Independ.TurnOffLight(lightType).IsLight, logFileName, "成功", "失败");
-                Common.Common.SetBtnText(btn, "开" + btnLightType.Substring(1));
+                Common.Common.SetBtnText(btn, "开" + btnTxt.Substring(1));
             }
             Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, msg + "\r\n");
             return result;
@@ -807,13 +807,13 @@ namespace testInterface
         /// <returns>操作结果：0失败，1成功，-1无法识别的操作结果</returns>
         public int ExcuteTurnOnOffMethod(System.Windows.Controls.Button btn)
         {
-            string btnLightType = "";
+            string btnTxt = "";
             int turnResult = -1;
             try
             {
                 // Selected buttons carry a trailing "√". It is stripped so the light name and
                 // prefix can be read.
-                btnLightType = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btn), "√");
+                btnTxt = Common.Common.RemoveLastChar(Common.Common.GetBtnText(btn), "√");
 
                 //切换按钮的选中状态，如果状态为False，则返回
                 if (ctucMainCtlBoard.SwitchBtn(this.listSelectMainCtlBoard, btn))
@@ -827,7 +827,7 @@ namespace testInterface
             }
             catch (Exception ex)
             {
-                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, btnLightType + "操作异常：" + ex.Message);
+                Common.Common.UpdateMsgTxt(this.ucsmSDP_7D.lbMsg, btnTxt + "操作异常：" + ex.Message);
             }
             return turnResult;
         }
