@@ -724,7 +724,7 @@ namespace testInterface
                 }
                 // The light passes only if the board reports it lit and the box flags match the
                 // expected pattern. A box list of a different length can never match.
-                curReturn = (curInkStates == inkStates[lightIndex] ? true : false);
+                curReturn = curInkStates == inkStates[lightIndex];
                 if (tofReturn && curReturn)
                 {
                     result = 1;
