@@ -1047,7 +1047,7 @@ namespace testInterface
                         stateText = "02";
                         break;
                 }
-                string ret = thePrinter.SetLightingMode(stateText).TheBool == true ? "成功" : "失败";
+                string ret = thePrinter.SetLightingMode(stateText).TheBool ? "成功" : "失败";
                 intefaceCommon.Common.UpdateMsgTxt(ucsmSDP_7D.lbMsg, btnTxt + "：" + ret);
             }
             catch (Exception ex)
@@ -1110,7 +1110,7 @@ namespace testInterface
                 // An empty list still counts as a success and logs an empty string.
                 foreach (PaperBoxInfo tmp in ret)
                 {
-                    msgs += string.Format("纸盒{0}:{1}\r\n", tmp.BoxNumber, (tmp.HasPaper == true ? "有纸" : "无纸"));
+                    msgs += string.Format("纸盒{0}:{1}\r\n", tmp.BoxNumber, tmp.HasPaper ? "有纸" : "无纸");
                 }
                 log.WriteLog(this.logFileName, msgs);
                 intefaceCommon.Common.UpdateMsgTxt(ucsmSDP_7D.lbMsg, msgs);
@@ -1142,7 +1142,7 @@ namespace testInterface
                 List<InkBoxInfo> ret = thePrinter.GetInkInfo();
                 foreach (InkBoxInfo tmp in ret)
                 {
-                    btnTxt += string.Format("墨盒{0}:{1}\r\n", tmp.BoxNumber, (tmp.HasInk == true ? "有墨" : "无墨"));
+                    btnTxt += string.Format("墨盒{0}:{1}\r\n", tmp.BoxNumber, tmp.HasInk ? "有墨" : "无墨");
                 }                
                 log.WriteLog(this.logFileName, btnTxt);
                 testRslt.The451InkBoxInfoSuccessCount++;
