@@ -1127,7 +1127,7 @@ namespace testInterface
 
         private void btnGetInkInfo_Click(object sender, RoutedEventArgs e)
         {
-            string btnTxt = "";
+            string inkMsg = "";
             try
             {
                 if (ctucMainCtlBoard.SwitchBtn(listSelect, btnGetInkInfo))
@@ -1135,18 +1135,16 @@ namespace testInterface
                     return;
                 }
 
-                // Here btnTxt collects the ink report, not the button caption. The catch reads the
-                // caption again on its own.
-                btnTxt = string.Empty;                
+                inkMsg = string.Empty;                
                 testRslt.The451InkBoxInfoCount++;
                 List<InkBoxInfo> ret = thePrinter.GetInkInfo();
                 foreach (InkBoxInfo tmp in ret)
                 {
-                    btnTxt += string.Format("墨盒{0}:{1}\r\n", tmp.BoxNumber, tmp.HasInk ? "有墨" : "无墨");
+                    inkMsg += string.Format("墨盒{0}:{1}\r\n", tmp.BoxNumber, tmp.HasInk ? "有墨" : "无墨");
                 }                
-                log.WriteLog(this.logFileName, btnTxt);
+                log.WriteLog(this.logFileName, inkMsg);
                 testRslt.The451InkBoxInfoSuccessCount++;
-                intefaceCommon.Common.UpdateMsgTxt(ucsmSDP_7D.lbMsg, btnTxt);
+                intefaceCommon.Common.UpdateMsgTxt(ucsmSDP_7D.lbMsg, inkMsg);
                 ctucMainCtlBoard.JudgeCirTestingBtnStatus(listSelect, btnGetInkInfo);
             }
             catch (Exception ex)
