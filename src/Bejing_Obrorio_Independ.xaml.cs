@@ -24,7 +24,7 @@ namespace testInterface
     /// <summary>
     /// Bejing_Obrorio_Independ.xaml 的交互逻辑
     /// </summary>
-    public partial class Bejing_Obrorio_Independ : ChildWindow, IComponentConnector
+    public partial class Bejing_Obrorio_Independ : ChildWindow
     {
         /// <summary>
         /// Barcode of the unit under test. It is set only through the barcode event, and the log
