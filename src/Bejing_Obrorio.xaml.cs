@@ -104,7 +104,7 @@ namespace testInterface
 
                         // The port name is a UTF-16 string that starts right after the fixed
                         // three-uint header, so its offset is the header size: 3 × 4 = 12 bytes.
-                        int LengthOffsetComport = Marshal.SizeOf((DEV_BROADCAST_PORT_Fixed)Marshal.PtrToStructure(lParam, typeof(DEV_BROADCAST_PORT_Fixed)));
+                        int LengthOffsetComport = Marshal.SizeOf(typeof(DEV_BROADCAST_PORT_Fixed));
                         string ComName;
                         // The pointer is widened to 64 bits, so this address arithmetic holds in a
                         // 32-bit or a 64-bit process.
