@@ -134,7 +134,7 @@ namespace testInterface
         }
         private void CtucSDP_3_DoRealWorkEvent()
         {
-            // instance is never assigned, so it is passed as null.
+            // instance is set by the main window when it opens this panel.
             AutoTestCommon.TestInterface<SDP_3>(listSelect, instance, interval);
         }
         private void CtucSDP_3_StopCircleTestEvent(object sender, RoutedEventArgs e)
